@@ -1,0 +1,82 @@
+using System;
+using System.Runtime.InteropServices;
+using YACERuntime;
+
+namespace YACERuntime
+{
+    public class Clock : IDisposable
+    {
+        
+        private System.IntPtr m_clockHandle;
+
+        public unsafe Clock()
+        {
+            m_clockHandle = new System.IntPtr( (long)Module1.createSystemClock() );
+        }
+
+        public System.IntPtr getSystemHandle()
+        {
+           return m_clockHandle;
+        }
+
+        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]bool A_0)
+        {
+            if (A_0) {
+                destroy();
+            }
+        }
+        private void destroy()
+        {
+            Module1.deleteSystemClock((ulong)((System.IntPtr)m_clockHandle).ToInt64());
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            System.GC.SuppressFinalize(this);
+        }
+
+        public void startSystemClock()
+        {
+            Module1.startSystemClock((ulong)((System.IntPtr)m_clockHandle).ToInt64());
+        }
+
+        public void stopSystemClock()
+        {
+            Module1.stopSystemClock((ulong)((System.IntPtr)m_clockHandle).ToInt64());
+        }
+
+        public void addSystem(EmulationSystem system)
+        {
+            Module1.addSystemClock((ulong)((System.IntPtr)m_clockHandle).ToInt64(), (ulong)system.getSystemHandle().ToInt64());
+        }
+
+        public void remSystem(EmulationSystem system)
+        {
+            Module1.remSystemClock((ulong)((System.IntPtr)m_clockHandle).ToInt64(), (ulong)system.getSystemHandle().ToInt64());
+        }
+
+        public void setSpeed(float speed)
+        {
+            ulong hSystem = (ulong)m_clockHandle.ToInt64();
+            Module1.setSpeed(hSystem, speed);
+        }
+
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        public bool isNTSC()
+        {
+           ulong hSystem = (ulong)m_clockHandle.ToInt64();
+           return Module1.isNTSC(hSystem) != 0;
+        }
+
+        public uint getCurrentCycle()
+        {
+            return Module1.getCurrentCycle((ulong)((System.IntPtr)m_clockHandle).ToInt64());
+        }
+
+        public void setBreakCycle(uint cycle)
+        {
+            Module1.setBreakCycle((ulong)((System.IntPtr)m_clockHandle).ToInt64(), cycle);
+        }
+    }
+} // namespace YACERuntime

@@ -1,0 +1,9 @@
+using System.Collections;
+
+namespace YACERuntime
+{
+    internal class Statics
+    {
+        public static Hashtable callbacks = new Hashtable();
+    }
+}
