@@ -41,6 +41,25 @@ public class CPURegisters
         return ret;
     }
 
+    public unsafe void read(EmulationSystem system)
+    {
+        ulong hSystem = (ulong)system.getSystemHandle().ToInt64();
+        int* pRegisters = stackalloc int[6];
+        Module1.getRegistersCPU(hSystem, pRegisters);
+        m_regA = pRegisters[0];
+        m_regX = pRegisters[1];
+        m_regY = pRegisters[2];
+        m_regSP = pRegisters[3];
+        m_regPC = pRegisters[4];
+        m_flagC = (pRegisters[5] & 0x01) != 0;
+        m_flagZ = (pRegisters[5] & 0x02) != 0;
+        m_flagI = (pRegisters[5] & 0x04) != 0;
+        m_flagD = (pRegisters[5] & 0x08) != 0;
+        m_flagB = (pRegisters[5] & 0x10) != 0;
+        m_flagV = (pRegisters[5] & 0x40) != 0;
+        m_flagN = (pRegisters[5] & 0x80) != 0;
+    }
+
     public int RegA { get { return m_regA; } }
     public int RegX { get { return m_regX; } }
     public int RegY { get { return m_regY; } }

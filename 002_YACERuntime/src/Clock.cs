@@ -69,6 +69,11 @@ namespace YACERuntime
            return Module1.isNTSC(hSystem) != 0;
         }
 
+        public void setNTSC(Computer computer, DiscDrive[] discDrives, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]bool ntsc)
+        {
+            Module1.setNTSC((ulong)m_clockHandle.ToInt64(), ntsc ? 1 : 0);
+        }
+
         public uint getCurrentCycle()
         {
             return Module1.getCurrentCycle((ulong)((System.IntPtr)m_clockHandle).ToInt64());

@@ -137,6 +137,39 @@ public class EmulationSystem
         return ret;
     }
 
+    public enum InfoKey
+    {
+        DriveActive = 0,
+        DriveTrack,
+        DriveLED,
+        DriveMotor,
+        DiskModified,
+        DiskChanged,
+    }
+
+    public int readMemory(int address)
+    {
+        ulong hSystem = (ulong)m_systemHandle.ToInt64();
+        return Module1.readMemory(hSystem, address);
+    }
+
+    public void setOperationAddressName(int address, string name)
+    {
+        ulong hSystem = (ulong)m_systemHandle.ToInt64();
+        Module1.setOperationAddressName(hSystem, address, name);
+    }
+
+    public void setAddressComment(int address, string comment)
+    {
+        ulong hSystem = (ulong)m_systemHandle.ToInt64();
+        Module1.setAddressComment(hSystem, address, comment);
+    }
+
+    public void setCallback(ICallback callback)
+    {
+        lock (Statics.callbacks) Statics.callbacks[m_systemHandle] = callback;
+    }
+
     protected void setSystemHandle(System.IntPtr systemHandle)
     {
         m_systemHandle = systemHandle;

@@ -72,7 +72,7 @@ namespace YACEAutomation
 		[ScriptElementParam("joystick", "JoystickContact.JoystickLeft, JoystickRight, JoystickUp, JoystickDown, JoystickFire")]
 		public void setJoystick(JoystickPort port, JoystickContact joystick)
 		{
-			m_computer.setJoystick((int)port, joystick);
+			m_computer.setJoystick((int)port, (YACERuntime.Joystick)joystick);
 		}
 
 		/// <summary>
@@ -86,7 +86,7 @@ namespace YACEAutomation
 		[ScriptElementParam("joystick", "JoystickContact.JoystickLeft, JoystickRight, JoystickUp, JoystickDown, JoystickFire")]
 		public void releaseJoystick(JoystickPort port, JoystickContact joystick)
 		{
-			m_computer.releaseJoystick((int)port, joystick);
+			m_computer.releaseJoystick((int)port, (YACERuntime.Joystick)joystick);
 		}
 
 		/// <summary>

@@ -130,6 +130,22 @@ namespace YACERuntime
 
  public class Computer : YACERuntime.EmulationSystem, IDisposable
  {
+  public Computer(YACERuntime.Clock clock, string kernal, string basic, string chargen) : base(clock)
+  {
+   setSystemHandle(new IntPtr((long)YACERuntime.NativeMethods.createComputer((ulong)clock.getSystemHandle(), kernal, basic, chargen)));
+  }
+  public void setRenderer(YACERuntime.ICallback renderer)
+  {
+   YACERuntime.NativeMethods.setRenderer((ulong)m_systemHandle, renderer);
+  }
+  public void sendAsciiText(string asciiText)
+  {
+   YACERuntime.NativeMethods.sendAsciiText((ulong)m_systemHandle, asciiText);
+  }
+  public void saveNextFrame(string fileNameAndPath)
+  {
+   YACERuntime.NativeMethods.saveNextFrame((ulong)m_systemHandle, fileNameAndPath);
+  }
   public void injectMidiData(byte data)
   {
    YACERuntime.NativeMethods.injectMidiData((ulong)m_6850Handle, data);
@@ -295,11 +311,16 @@ namespace YACERuntime
  public class DiscDrive : YACERuntime.EmulationSystem, IDisposable
  {
   YACERuntime.Computer m_computer;
+  public DiscDrive(YACERuntime.Clock clock, YACERuntime.Computer computer, int deviceNumber, string romC000, string romE000) : base(clock)
+  {
+   m_computer = computer;
+   setSystemHandle(new IntPtr((long)YACERuntime.NativeMethods.createDiscDrive1541((ulong)clock.getSystemHandle(), (ulong)computer.getSystemHandle(), deviceNumber, romC000, romE000)));
+  }
   protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
   {
    if (disposing)
    {
-    YACERuntime.NativeMethods.deleteDiscDrive1541((ulong)m_computer.m_systemHandle, (ulong)m_systemHandle);
+    YACERuntime.NativeMethods.deleteDiscDrive1541((ulong)m_computer.getSystemHandle(), (ulong)m_systemHandle);
    }
   }
   public void Dispose()
@@ -347,6 +368,10 @@ namespace YACERuntime
   public void ejectDisk()
   {
    YACERuntime.NativeMethods.clearDiscDrive((ulong)m_systemHandle);
+  }
+  public int saveDiscG64(string fileNameAndPath)
+  {
+   return YACERuntime.NativeMethods.saveDiscG64((ulong)m_systemHandle, fileNameAndPath);
   }
  }
 
@@ -528,6 +553,14 @@ namespace YACERuntime
  public partial class MOS6502Disassembler : IDisposable
  {
   ulong m_hDisassembler;
+  public MOS6502Disassembler(YACERuntime.EmulationSystem system)
+  {
+   m_hDisassembler = (ulong)system.getSystemHandle();
+  }
+  public void releaseDisassembler()
+  {
+   m_hDisassembler = 0;
+  }
   public delegate void DisassemblyEventHandler(object sender, int line, YACERuntime.MOS6502Disassembly disassembly);
   public enum State
   {
@@ -673,6 +706,24 @@ namespace YACERuntime
  {
   public YACE()
   {
+  }
+  public static void setTraceFilePath(string path)
+  {
+   Module1.setTraceFilePath(path);
+  }
+  public static void saveState(YACERuntime.Configuration context, YACERuntime.Computer computer, YACERuntime.Clock clock, YACERuntime.DiscDrive[] discDrives)
+  {
+   ulong[] hDrives = new ulong[discDrives.Length];
+   for (int index = 0; index < discDrives.Length; index++)
+    hDrives[index] = (ulong)discDrives[index].getSystemHandle();
+   YACERuntime.NativeMethods.saveState((ulong)context.getSystemHandle(), (ulong)computer.getSystemHandle(), (ulong)clock.getSystemHandle(), hDrives);
+  }
+  public static int loadState(YACERuntime.Configuration context, ref YACERuntime.Computer computer, ref YACERuntime.Clock clock, ref YACERuntime.DiscDrive[] discDrives)
+  {
+   ulong[] hDrives = new ulong[discDrives.Length];
+   for (int index = 0; index < discDrives.Length; index++)
+    hDrives[index] = (ulong)discDrives[index].getSystemHandle();
+   return YACERuntime.NativeMethods.loadState((ulong)context.getSystemHandle(), (ulong)computer.getSystemHandle(), (ulong)clock.getSystemHandle(), hDrives);
   }
   public static unsafe void startup()
   {
