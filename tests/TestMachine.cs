@@ -4,6 +4,9 @@ using System.IO;
 using System.Threading;
 using YACERuntime;
 
+// the core's trace folder and handles are process-wide, as in the program
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace YACE.Tests
 {
     // what the core reports through ICallback, as MainWindow receives it
