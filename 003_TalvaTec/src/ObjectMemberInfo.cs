@@ -13,6 +13,13 @@ namespace TalvaTec
         #endregion member
 
         #region properties
+        public MemberInfo MemberInfo
+        {
+            get
+            {
+                return m_memberInfo;
+            }
+        }
         public FlowDocument Help
         {
             get

@@ -145,6 +145,7 @@ namespace TalvaTec
             if (e.Error != null)
             {
                 OnDownloadError?.Invoke(e.Error);
+                File.Delete(m_destFileName);
             }
             if (e.Cancelled)
             {
@@ -153,7 +154,7 @@ namespace TalvaTec
                 OnDownloadEnd?.Invoke();
                 return;
             }
-            var unzipFiles = UnzipFiles(m_destFileName);
+            var unzipFiles = e.Error != null ? new List<string>() : UnzipFiles(m_destFileName);
             foreach(string f in unzipFiles)
             {
                 ROMType romType = ROMType.Unknown;

@@ -1,5 +1,6 @@
 using System;
 using System.CodeDom.Compiler;
+using System.IO;
 using System.Reflection;
 using System.Security.Policy;
 using System.Text;
@@ -18,6 +19,7 @@ namespace TalvaTec
         AppDomain m_scriptDomain;
         CompilerError[] m_compilerErrors;
         YACEAutomation.CodeProvider.ScriptLanguage m_scriptLanguage;
+        static readonly string s_automationFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "YACEAutomation.dll");
 
         public delegate void AutomationErrorDelegate(string errorMessage);
         public event AutomationErrorDelegate AutomationError;
@@ -267,15 +269,15 @@ namespace TalvaTec
             domain.Load(typeof(YACEAutomation.CodeProvider).Assembly.FullName);
             YACEAutomation.CodeProvider assemblyLoader =
                 (YACEAutomation.CodeProvider)domain.CreateInstanceFromAndUnwrap(
-                "YACEAutomation.dll",
+                s_automationFile,
                 "YACEAutomation.CodeProvider");
 
             CompilerError[] compilerErrors = assemblyLoader.Compile(
                 scriptLanguage,
                 new string[]
                 {
-                    "System.DLL",
-                    "YACEAutomation.DLL",
+                    "System.dll",
+                    s_automationFile,
                 },
                 sourceCode);
             AppDomain.Unload(domain);
@@ -294,15 +296,15 @@ namespace TalvaTec
             m_scriptDomain.Load(typeof(YACEAutomation.CodeProvider).Assembly.FullName);
             YACEAutomation.CodeProvider assemblyLoader =
                 (YACEAutomation.CodeProvider)m_scriptDomain.CreateInstanceFromAndUnwrap(
-                "YACEAutomation.dll",
+                s_automationFile,
                 "YACEAutomation.CodeProvider");
             
             m_compilerErrors = assemblyLoader.Compile(
                 m_scriptLanguage,
                 new string[]
                 {
-                    "System.DLL",
-                    "YACEAutomation.DLL",
+                    "System.dll",
+                    s_automationFile,
                 },
                 sourceCode);
             if (null != m_compilerErrors)

@@ -102,6 +102,7 @@ namespace YACERuntime
         public virtual int Read(int address)
         {
             address &= 0xFFFF;
+            Module1.trace(this, TraceModules.Length - 1, enumTraceLevel.TraceDebug, string.Format("Read ${0:X4}", address));
             if (ReadBreakpoints.Contains(address)) RaiseDebug(DebuggerState.DebuggerBreak, address, "MemoryRead", string.Format("Read ${0:X4}", address));
             return Memory[address];
         }
@@ -115,6 +116,9 @@ namespace YACERuntime
         }
 
         public virtual void Frame() { }
+
+        // the first cycle in (before, after] at which the system breaks for a raster line, 0 for none
+        public virtual uint RasterBreak(uint before, uint after) { return 0; }
     }
 
     internal class CoreClock
@@ -184,6 +188,19 @@ namespace YACERuntime
                     lock (Systems) systems = Systems.ToArray();
                     foreach (CoreSystem system in systems)
                         system.RaiseDebug(DebuggerState.DebuggerBreak, system.PC, "Cycle", string.Format("Cycle {0}", Cycles));
+                    continue;
+                }
+                CoreSystem lineBreak = null;
+                lock (Systems)
+                    foreach (CoreSystem system in Systems)
+                    {
+                        uint at = system.RasterBreak(before, after);
+                        if (at != 0) { after = at; lineBreak = system; }
+                    }
+                if (lineBreak != null)
+                {
+                    Cycles = after;
+                    lineBreak.RaiseDebug(DebuggerState.DebuggerBreak, lineBreak.PC, "Rasterline", string.Format("Rasterline {0}", after / (uint)CyclesPerLine % (uint)Lines));
                     continue;
                 }
                 Cycles = after;

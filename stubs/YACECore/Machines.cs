@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 
 namespace YACERuntime
 {
-    internal class CoreComputer : CoreSystem
+    internal partial class CoreComputer : CoreSystem
     {
         public const int FrameWidth = 504, FrameHeight = 312;
         public static readonly uint[] Palette =
@@ -25,6 +25,7 @@ namespace YACERuntime
         public int PotX = 0xFF, PotY = 0xFF;
         public bool Stereo;
         public IntPtr FileLibrary;
+        public CoreRenderWindow Window;
         public volatile string NextFrameFile;
         public readonly Queue<byte> PendingKeys = new Queue<byte>();
 
@@ -43,6 +44,7 @@ namespace YACERuntime
         public void Free()
         {
             if (m_frameHandle.IsAllocated) m_frameHandle.Free();
+            if (m_charHandle.IsAllocated) m_charHandle.Free();
         }
 
         // the VIC's border ($D020) and background ($D021) colours over the frame
@@ -52,6 +54,7 @@ namespace YACERuntime
             for (int y = 0; y < FrameHeight; y++)
                 for (int x = 0; x < FrameWidth; x++)
                     FrameBuffer[y * FrameWidth + x] = (y >= 51 && y < 251 && x >= 136 && x < 456) ? background : border;
+            DrawOverlays();
         }
 
         public override void Frame()
@@ -59,7 +62,8 @@ namespace YACERuntime
             NativeMethods.feedKeyboardBuffer(this);
             ICallback renderer = Renderer;
             string frameFile = NextFrameFile;
-            if (!Started || (renderer == null && frameFile == null)) return;
+            CoreRenderWindow window = Window;
+            if (!Started || (renderer == null && frameFile == null && window == null)) return;
             IntPtr source = new IntPtr((long)Handle);
             int firstLine = 0, lastLine = FrameHeight, firstX = 0, lastX = FrameWidth;
             bool scanLineEffect = false;
@@ -76,6 +80,7 @@ namespace YACERuntime
                     NextFrameFile = null;
                     System.IO.File.WriteAllBytes(frameFile, NativeMethods.frameToBmp(FrameBuffer, FrameWidth, FrameHeight));
                 }
+                if (window != null) window.Frame(FrameBuffer, FrameWidth, FrameHeight);
             }
             if (renderer != null)
                 renderer.frameEnd(source, IntPtr.Zero, FrameWidth, FrameHeight, m_frameHandle.AddrOfPinnedObject(), Memory[0xD021] & 0x0F);
@@ -186,19 +191,17 @@ namespace YACERuntime
             }
         }
 
-        // joystick bits are active low where CIA1 reads them: port 2 on $DC00, port 1 on $DC01
+        // joystick bits are active low where CIA1 reads them: port 2 on $DC00, port 1 on $DC01 (CoreComputer.Read)
         internal static void setJoystick(ulong hSystem, int joystickId, int joystick)
         {
             CoreComputer computer = NativeMethods.computer(hSystem);
             computer.Joysticks[joystickId] |= joystick;
-            computer.Memory[joystickId == 2 ? 0xDC00 : 0xDC01] = (byte)~(computer.Joysticks[joystickId] & 0x1F);
         }
 
         internal static void releaseJoystick(ulong hSystem, int joystickId, int joystick)
         {
             CoreComputer computer = NativeMethods.computer(hSystem);
             computer.Joysticks[joystickId] &= ~joystick;
-            computer.Memory[joystickId == 2 ? 0xDC00 : 0xDC01] = (byte)~(computer.Joysticks[joystickId] & 0x1F);
         }
 
         // paddles are read by the SID at $D419 and $D41A

@@ -126,6 +126,13 @@ namespace YACERuntime
    float num = YACERuntime.NativeMethods.audioDataToPulseWidth(data);
    return num;
   }
+  public unsafe short[] getOscilatorBuffer()
+  {
+   short[] buffer = new short[YACERuntime.NativeMethods.OscilatorSamples];
+   fixed (short* pBuffer = buffer)
+    YACERuntime.NativeMethods.audioGetOscilatorBuffer((void*)m_computerHandle, pBuffer, buffer.Length);
+   return buffer;
+  }
  }
 
  public class Computer : YACERuntime.EmulationSystem, IDisposable
@@ -282,9 +289,22 @@ namespace YACERuntime
   {
    YACERuntime.NativeMethods.logScreenDisableLineBreaks((ulong)m_systemHandle);
   }
+  public YACERuntime.ScreenBufferState[,] getScreenBufferStates()
+  {
+   YACERuntime.ScreenBufferState[,] states = new YACERuntime.ScreenBufferState[312, 130];
+   for (int rasterline = 0; rasterline < 312; rasterline++)
+    for (int cycle = 0; cycle < 130; cycle++)
+     states[rasterline, cycle] = YACERuntime.NativeMethods.logScreenGetState((ulong)m_systemHandle, rasterline, cycle);
+   return states;
+  }
   public void setOverlayPosition(int key, int x, int y)
   {
    YACERuntime.NativeMethods.setOverlayPosition((ulong)m_systemHandle, key, x, y);
+  }
+  public unsafe void addOverlay(int key, int x, int y, int color, uint[] romChars)
+  {
+   fixed (uint* pChars = romChars)
+    YACERuntime.NativeMethods.addOverlay((ulong)m_systemHandle, key, x, y, color, pChars, romChars.Length);
   }
   public void remOverlay(int key)
   {
@@ -410,6 +430,28 @@ namespace YACERuntime
   public System.Collections.Generic.IList<string> getFiles()
   {
    return m_fileList;
+  }
+  [return: MarshalAs(UnmanagedType.U1)]
+  public unsafe bool mount(YACERuntime.Computer computer, YACERuntime.DiscDrive discDrive, string fileNameAndPath)
+  {
+   unmount();
+   m_fileList.Clear();
+   ulong hDrive = (discDrive == null) ? 0 : (ulong)discDrive.getSystemHandle();
+   m_hDisc = YACERuntime.NativeMethods.mountDisc((ulong)computer.getSystemHandle(), hDrive, fileNameAndPath);
+   if (m_hDisc == 0)
+   {
+    return false;
+   }
+   int count = YACERuntime.NativeMethods.getDiscFileCount(m_hDisc);
+   for (int index = 0; index < count; index++)
+   {
+    m_fileList.Add(new string(YACERuntime.NativeMethods.getDiscFileName(m_hDisc, index)));
+   }
+   return true;
+  }
+  public void injectFile(YACERuntime.Computer computer, int index)
+  {
+   YACERuntime.NativeMethods.injectFile(m_hDisc, (ulong)computer.getSystemHandle(), index);
   }
  }
 
@@ -561,6 +603,10 @@ namespace YACERuntime
   {
    m_hDisassembler = 0;
   }
+  public void disassemble(int start, int end, string file)
+  {
+   YACERuntime.NativeMethods.disassemble(m_hDisassembler, start, end, file, this);
+  }
   public delegate void DisassemblyEventHandler(object sender, int line, YACERuntime.MOS6502Disassembly disassembly);
   public enum State
   {
@@ -666,6 +712,13 @@ namespace YACERuntime
    Dispose(true);
    GC.SuppressFinalize(this);
   }
+  [return: MarshalAs(UnmanagedType.U1)]
+  public bool open(int port, string address, string password, [MarshalAs(UnmanagedType.U1)] bool autopause, int tcpBuffer, [MarshalAs(UnmanagedType.U1)] bool tcpNoDelay)
+  {
+   close();
+   m_serverHandle = (nint)YACERuntime.NativeMethods.openServer((ulong)m_computerHandle, (ulong)m_clockHandle, (ulong)m_discDriveHandle1, (ulong)m_discDriveHandle2, address, port, password, (autopause ? 1 : 0), tcpBuffer, (tcpNoDelay ? 1 : 0));
+   return m_serverHandle != 0;
+  }
   public void close()
   {
    if (m_serverHandle != 0)
@@ -679,6 +732,10 @@ namespace YACERuntime
  public class FileLibraryWrapper : IDisposable
  {
   unsafe YACERuntime.FileLibrary* m_pFileLibrary;
+  public unsafe FileLibraryWrapper(YACERuntime.Computer computer, YACERuntime.DiscDrive discDrive8, YACERuntime.DiscDrive discDrive9, string diskImagePath)
+  {
+   m_pFileLibrary = YACERuntime.NativeMethods.createFileLibrary((ulong)computer.getSystemHandle(), (ulong)discDrive8.getSystemHandle(), (ulong)discDrive9.getSystemHandle(), diskImagePath);
+  }
   protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
   {
    if (disposing)

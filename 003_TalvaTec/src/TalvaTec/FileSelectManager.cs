@@ -1027,7 +1027,7 @@ namespace TalvaTec
 					if (!string.IsNullOrEmpty(x.Extension) && FileFilter.IndexOf(x.Extension, StringComparison.OrdinalIgnoreCase) >= 0)
 					{
 						string description = string.Format("{0}KB", x.Length / 1024);
-						Uri addUri = new Uri(Path.Combine(enumUri.AbsolutePath, x.Name));
+						Uri addUri = new Uri(Path.Combine(enumUri.LocalPath, x.Name));
 
 						if (!m_searchMode)
 						{

@@ -163,14 +163,15 @@ namespace TalvaTec
                 {
                     Stream ftpResponseStream = x.Result.GetResponseStream();
                     FileStream fs = new FileStream(destFile, FileMode.CreateNew);
-                    ftpResponseStream.CopyToAsync(fs, 4096, c).ContinueWith(t =>
+                    return ftpResponseStream.CopyToAsync(fs, 4096, c).ContinueWith(t =>
                     {
                         fs.Dispose();
                         ftpResponseStream.Dispose();
                         if (t.IsCanceled || t.IsFaulted)
                             File.Delete(destFile);
-                    }, c);
-                }, c);
+                        return t;
+                    }).Unwrap();
+                }, c).Unwrap();
             }
             catch (Exception)
             {

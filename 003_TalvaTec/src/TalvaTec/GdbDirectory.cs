@@ -316,7 +316,7 @@ namespace TalvaTec
                             while (rdr.Read())
                             {
                                 string filename = rdr.GetString(1);
-                                if (!String.IsNullOrWhiteSpace(filename))
+                                if (!rdr.IsDBNull(2) && !String.IsNullOrWhiteSpace(rdr.GetString(2)))
                                     m_files.Add(new GdbFileInfo(
                                         filename,
                                         rdr.GetString(2),
@@ -374,14 +374,15 @@ namespace TalvaTec
                 {
                     Stream httpResponseStream = x.Result.GetResponseStream();
                     FileStream fs = new FileStream(destFile, FileMode.CreateNew);
-                    httpResponseStream.CopyToAsync(fs, 4096, c).ContinueWith(t =>
+                    return httpResponseStream.CopyToAsync(fs, 4096, c).ContinueWith(t =>
                     {
                         fs.Dispose();
                         httpResponseStream.Dispose();
                         if (t.IsCanceled || t.IsFaulted)
                             File.Delete(destFile);
-                    }, c);
-                }, c);
+                        return t;
+                    }).Unwrap();
+                }, c).Unwrap();
             }
             catch (Exception)
             {

@@ -113,6 +113,20 @@ namespace TalvaTec {
 	}
 
 	/// <summary>
+	/// Raised when the key of an item changes.
+	/// </summary>
+	public delegate void KeyChanged<T>(T oldKey, T newKey);
+
+	/// <summary>
+	/// An item with a key for keyed dictionary usage.
+	/// </summary>
+	public interface IKeyName<T> {
+		T Key { get; set; }
+
+		event KeyChanged<T> OnKeyChanged;
+	}
+
+	/// <summary>
 	/// A class with a Name property for keyed dictionary usage.
 	/// </summary>
 	public class NamedDependencyObject : NotifyDependencyObject, IKeyName<String> {

@@ -13,7 +13,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using YACEAutomation;
-using YACEAutomation.CodeProvider;
+using static YACEAutomation.CodeProvider;
 
 namespace TalvaTec
 {
@@ -313,7 +313,7 @@ namespace TalvaTec
 
         Dictionary<Type, List<MemberInfo>> m_typeMembers = new Dictionary<Type, List<MemberInfo>>();
         List<MemberInfo> m_rootMembers = new List<MemberInfo>();
-        ScriptLanguage m_scriptLanguage = ScriptLanguage.CS;
+        ScriptLanguage m_scriptLanguage = ScriptLanguage.CSharp;
         Dictionary<string, object> m_memberKeywords = new Dictionary<string, object>();
         Dictionary<string, object> m_rootKeywords = new Dictionary<string, object>();
 
@@ -382,11 +382,11 @@ namespace TalvaTec
             }
             if (Path.GetExtension(scriptFile).Equals(".cs", StringComparison.OrdinalIgnoreCase))
             {
-                m_scriptLanguage = ScriptLanguage.CS;
+                m_scriptLanguage = ScriptLanguage.CSharp;
             }
             else if (Path.GetExtension(scriptFile).Equals(".vb", StringComparison.OrdinalIgnoreCase))
             {
-                m_scriptLanguage = ScriptLanguage.VBNET;
+                m_scriptLanguage = ScriptLanguage.VBasic;
             }
             ScriptFileName = scriptFile;
             UpdateTitle();
@@ -750,49 +750,6 @@ namespace TalvaTec
                     }
                 }
             }
-        }
-    }
-
-    public class ObjectMemberInfo : IComparable
-    {
-        public ObjectMemberInfo(MemberInfo memberInfo)
-        {
-            MemberInfo = memberInfo;
-            Help = ScriptWindow.GetHelpText(memberInfo);
-            Samples = ScriptWindow.GetSamples(memberInfo);
-        }
-
-        public string GetCode()
-        {
-            if (MemberInfo.MemberType == MemberTypes.Method)
-            {
-                MethodInfo mi = (MethodInfo)MemberInfo;
-                int index = 0;
-                var ps = mi.GetParameters();
-                var args = "(";
-                foreach (var p in ps)
-                {
-                    if (index>0)
-                        args += ",";
-                    args += p.Name;
-                    index++;
-                }
-                args += ")";
-                return "." + MemberInfo.Name + args;
-
-
-            }
-            return "." + MemberInfo.Name;
-        }
-
-        public MemberInfo MemberInfo { get; private set; }
-        public FlowDocument Help { get; private set; }
-        public List<string> Samples { get; private set; }
-
-        public int CompareTo(object obj)
-        {
-            var omi = (ObjectMemberInfo)obj;
-            return MemberInfo.Name.CompareTo(omi.MemberInfo.Name);
         }
     }
 

@@ -221,12 +221,12 @@ namespace TalvaTec
       CommandSavePreset3D.OnCanExecute += CommandSavePreset3D_OnCanExecute;
 
       TraceModuleList = new ObservableCollection<TraceModule>();
-      TraceLevels.Add(TraceModule.TraceModuleLevel.NoTrace);
-      TraceLevels.Add(TraceModule.TraceModuleLevel.LogError);
-      TraceLevels.Add(TraceModule.TraceModuleLevel.LogDebug);
-      TraceLevels.Add(TraceModule.TraceModuleLevel.LogInfo);
-      TraceLevels.Add(TraceModule.TraceModuleLevel.LogTrace);
-      TraceLevels.Add(TraceModule.TraceModuleLevel.LogTraceEnter);
+      TraceLevels.Add(TraceModule.TraceModuleLevel.Off);
+      TraceLevels.Add(TraceModule.TraceModuleLevel.Error);
+      TraceLevels.Add(TraceModule.TraceModuleLevel.Debug);
+      TraceLevels.Add(TraceModule.TraceModuleLevel.Info);
+      TraceLevels.Add(TraceModule.TraceModuleLevel.Verbose);
+      TraceLevels.Add(TraceModule.TraceModuleLevel.Warning);
 
       try
       {
@@ -1454,11 +1454,11 @@ namespace TalvaTec
 
       if (dialog.FileName.EndsWith(".cs", StringComparison.OrdinalIgnoreCase))
       {
-        activateScript(YACEAutomation.CodeProvider.ScriptLanguage.CsScript, File.ReadAllText(dialog.FileName));
+        activateScript(YACEAutomation.CodeProvider.ScriptLanguage.CSharp, File.ReadAllText(dialog.FileName));
       }
       else if (dialog.FileName.EndsWith(".vb", StringComparison.OrdinalIgnoreCase))
       {
-        activateScript(YACEAutomation.CodeProvider.ScriptLanguage.VbScript, File.ReadAllText(dialog.FileName));
+        activateScript(YACEAutomation.CodeProvider.ScriptLanguage.VBasic, File.ReadAllText(dialog.FileName));
       }
     }
 
@@ -2150,6 +2150,8 @@ namespace TalvaTec
       {
         MessageBox.Show(this, Properties.Resources.SetupROMs, Properties.Resources.SetupROMsTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
         CommandConfigurations.Execute(null);
+
+        if (Dispatcher.HasShutdownStarted) return;
 
         Process.Start(Application.ResourceAssembly.Location);
         Application.Current.Shutdown();
@@ -3154,7 +3156,7 @@ namespace TalvaTec
 
     private void loadScriptCSSync(string fileNameAndPath)
     {
-      activateScript(YACEAutomation.CodeProvider.ScriptLanguage.CsScript, File.ReadAllText(fileNameAndPath));
+      activateScript(YACEAutomation.CodeProvider.ScriptLanguage.CSharp, File.ReadAllText(fileNameAndPath));
     }
 
     public void loadScriptVB(string fileNameAndPath)
@@ -3164,7 +3166,7 @@ namespace TalvaTec
 
     public void loadScriptVBSync(string fileNameAndPath)
     {
-      activateScript(YACEAutomation.CodeProvider.ScriptLanguage.VbScript, File.ReadAllText(fileNameAndPath));
+      activateScript(YACEAutomation.CodeProvider.ScriptLanguage.VBasic, File.ReadAllText(fileNameAndPath));
     }
 
     public void saveState(string fileNameAndPath)
@@ -4558,7 +4560,7 @@ namespace TalvaTec
 
     public YACEAutomation.MessageResult showMessage(YACEAutomation.MessageFormat messageFormat, YACEAutomation.MessageChoose messageChoose, String caption, String message)
     {
-      if (m_messageBoxOpen) return MessageResult.Busy;
+      if (m_messageBoxOpen) return MessageResult.Ignored;
 
       MessageBoxResult result = MessageBoxResult.None;
       MessageBoxImage image = MessageBoxImage.None;
@@ -4574,7 +4576,7 @@ namespace TalvaTec
       switch (messageChoose)
       {
         case YACEAutomation.MessageChoose.Ok: button = System.Windows.MessageBoxButton.OK; break;
-        case YACEAutomation.MessageChoose.YesNoCancel: button = System.Windows.MessageBoxButton.OKCancel; break;
+        case YACEAutomation.MessageChoose.OkCancel: button = System.Windows.MessageBoxButton.OKCancel; break;
         case YACEAutomation.MessageChoose.YesNo: button = System.Windows.MessageBoxButton.YesNo; break;
       }
 
