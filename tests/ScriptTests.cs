@@ -97,7 +97,7 @@ namespace YACE.Tests
 
                 machine.Clock.addSystem(machine.Computer);
                 machine.Clock.startSystemClock();
-                Assert.True(Recorder.WaitFor(() => { lock (recorder.Debugs) return recorder.Debugs.Contains("DebuggerBreak FCE2 Cycle"); }));
+                Assert.True(Recorder.WaitFor(() => { lock (recorder.Debugs) return recorder.Debugs.Contains("Break FCE2 Cycle"); }));
                 Assert.InRange(machine.Clock.getCurrentCycle(), 1000u, 1100u);
             }
         }
@@ -117,7 +117,7 @@ namespace YACE.Tests
                 Assert.Matches(@"^Line\[6\] Error\[CS\d+\]: .+", scripts.getErrors());
                 Assert.False(Load(scripts, machine, new App(), "public class Other { }"));
                 Assert.Equal("Line[0] Error[0]: No 'Script' class defined in script" + Environment.NewLine, scripts.getErrors());
-                Assert.False(Load(scripts, machine, new App(), "public class Script : MarshalByRefObject { }"));
+                Assert.False(Load(scripts, machine, new App(), "public class Script : System.MarshalByRefObject { }"));
                 Assert.Equal("Line[0] Error[0]: 'Script' class is not of type 'ScriptBase'" + Environment.NewLine, scripts.getErrors());
             }
         }
