@@ -25,19 +25,10 @@ namespace YACE.Tests
             Directory.Delete(m_dir, true);
         }
 
-        static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         // starts "/usr/bin/python3 -m <module> ..." serving root and returns its port once it accepts connections
         int Serve(string root, string args)
         {
-            int port = FreePort();
+            int port = TestMachine.FreePort();
             var p = Process.Start(new ProcessStartInfo("/usr/bin/python3", string.Format(args, port, root)) { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
             m_servers.Add(p);
             p.BeginErrorReadLine();
@@ -119,7 +110,7 @@ namespace YACE.Tests
             string missing = Path.Combine(m_dir, "missing.zip");
             var e = await Assert.ThrowsAnyAsync<Exception>(() => GdbDirectory.Download(CancellationToken.None, "http://127.0.0.1:" + port + "/games/none.zip", missing));
             Assert.Contains("404", e.ToString());
-            await Assert.ThrowsAnyAsync<Exception>(() => GdbDirectory.Download(CancellationToken.None, "http://127.0.0.1:" + FreePort() + "/a.zip", missing));
+            await Assert.ThrowsAnyAsync<Exception>(() => GdbDirectory.Download(CancellationToken.None, "http://127.0.0.1:" + TestMachine.FreePort() + "/a.zip", missing));
             Assert.False(File.Exists(missing));
         }
 
@@ -135,7 +126,7 @@ namespace YACE.Tests
             Assert.Equal(new[] { ".t64" }, FtpDirectory.Create("ftp://127.0.0.1:" + port + "/games/arcade/").EnumerateFiles().Select(f => f.Extension));
 
             // an unreachable server lists its error as the only entry
-            FtpDirectory down = FtpDirectory.Create("ftp://127.0.0.1:" + FreePort() + "/");
+            FtpDirectory down = FtpDirectory.Create("ftp://127.0.0.1:" + TestMachine.FreePort() + "/");
             Assert.Empty(down.EnumerateDirectories());
             Assert.Single(down.EnumerateFiles());
         }
@@ -152,7 +143,7 @@ namespace YACE.Tests
 
             string missing = Path.Combine(m_dir, "none.t64");
             Assert.Contains("550", (await Assert.ThrowsAnyAsync<Exception>(() => FtpDirectory.Download(CancellationToken.None, "ftp://127.0.0.1:" + port + "/none.t64", missing))).ToString());
-            await Assert.ThrowsAnyAsync<Exception>(() => FtpDirectory.Download(CancellationToken.None, "ftp://127.0.0.1:" + FreePort() + "/x.t64", missing));
+            await Assert.ThrowsAnyAsync<Exception>(() => FtpDirectory.Download(CancellationToken.None, "ftp://127.0.0.1:" + TestMachine.FreePort() + "/x.t64", missing));
             Assert.False(File.Exists(missing));
         }
     }

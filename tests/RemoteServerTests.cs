@@ -9,15 +9,6 @@ namespace YACE.Tests
 {
     public class RemoteServerTests
     {
-        static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         // connects, sends the password line and reads: 0 when the server ends the connection, -1 when it stays open
         static int Login(int port, string password, TcpClient client = null)
         {
@@ -38,7 +29,7 @@ namespace YACE.Tests
             using (var server = new RemoteServer(machine.Computer, machine.Clock, machine.Drive8, machine.Drive9))
             using (var client = new TcpClient())
             {
-                int port = FreePort();
+                int port = TestMachine.FreePort();
                 Assert.True(server.open(port, "127.0.0.1", "secret", true, 4096, true));
                 Assert.Equal(0, Login(port, "wrong"));
                 Assert.Equal(-1, Login(port, "secret", client));
@@ -56,10 +47,10 @@ namespace YACE.Tests
             using (var first = new RemoteServer(machine.Computer, machine.Clock, machine.Drive8, machine.Drive9))
             using (var second = new RemoteServer(machine.Computer, machine.Clock, machine.Drive8, machine.Drive9))
             {
-                int port = FreePort();
+                int port = TestMachine.FreePort();
                 Assert.True(first.open(port, "127.0.0.1", "secret", false, 0, false));
                 Assert.False(second.open(port, "127.0.0.1", "secret", false, 0, false));
-                Assert.False(second.open(FreePort(), "no address", "secret", false, 0, false));
+                Assert.False(second.open(TestMachine.FreePort(), "no address", "secret", false, 0, false));
             }
         }
     }

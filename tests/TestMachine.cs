@@ -70,6 +70,15 @@ namespace YACE.Tests
             return path;
         }
 
+        public static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
         public TestMachine(bool drives = true)
         {
             Directory.CreateDirectory(Folder);

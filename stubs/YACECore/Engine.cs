@@ -276,11 +276,6 @@ internal partial class Module1
         return YACERuntime.Handles.Get<YACERuntime.CoreClock>(hClock).Cycles;
     }
 
-    internal static void setCurrentCycle(ulong hClock, uint cycle)
-    {
-        YACERuntime.Handles.Get<YACERuntime.CoreClock>(hClock).Cycles = cycle;
-    }
-
     internal static void setBreakCycle(ulong hClock, uint cycle)
     {
         YACERuntime.Handles.Get<YACERuntime.CoreClock>(hClock).BreakCycle = cycle;
@@ -330,17 +325,6 @@ internal partial class Module1
         pRegisters[3] = system.SP;
         pRegisters[4] = system.PC;
         pRegisters[5] = system.P;
-    }
-
-    internal static unsafe void setRegistersCPU(ulong hSystem, int* pRegisters)
-    {
-        YACERuntime.CoreSystem system = YACERuntime.Handles.Get<YACERuntime.CoreSystem>(hSystem);
-        system.A = pRegisters[0];
-        system.X = pRegisters[1];
-        system.Y = pRegisters[2];
-        system.SP = pRegisters[3];
-        system.PC = pRegisters[4];
-        system.P = pRegisters[5];
     }
 
     static void setBreak(System.Collections.Generic.HashSet<int> breakpoints, int address, int enable)

@@ -1290,10 +1290,6 @@ namespace TalvaTec
             MidiCartridgeRegisterStatus = 2;
             MidiCartridgeRegisterTx = 1;
             MidiCartridgeRegisterRx = 3;
-            MidiCartridgeRegisterControl = 4;
-            MidiCartridgeRegisterStatus = 6;
-            MidiCartridgeRegisterTx = 5;
-            MidiCartridgeRegisterRx = 7;
             MidiCartridgeIRQ = 1;
             MidiCartridgeFrequency = 0;
 		}

@@ -3440,6 +3440,9 @@ namespace TalvaTec
         m_disassemblerWindow = null;
       }
 
+      if (m_vicWindow != null) m_vicWindow.Close();
+      if (m_keyboardWindow != null) m_keyboardWindow.Close();
+
       ThreadPool.QueueUserWorkItem(this.shutdownSystem);
     }
 
@@ -3535,6 +3538,11 @@ namespace TalvaTec
         if (system as YACERuntime.Computer != null && m_window3D != null)
         {
           m_window3D.OnDebugBreak(rasterline, rasterCycle);
+        }
+
+        if (system as YACERuntime.Computer != null && m_vicWindow != null && m_vicWindow.IsLoaded)
+        {
+          m_vicWindow.DebugBreak(rasterline, rasterCycle);
         }
       }
       
@@ -3902,6 +3910,8 @@ namespace TalvaTec
     private System.Timers.Timer m_timer;
     private TraceWindow m_traceWindow;
     private DisassemblerWindow m_disassemblerWindow;
+    private VICWindow m_vicWindow;
+    private KeyboardWindow m_keyboardWindow;
     private String m_documentPath;
     private DispatcherTimer m_joystickTimer;
     private AudioPlayerWrapper m_directSound;
@@ -4533,6 +4543,30 @@ namespace TalvaTec
     {
       Process.Start(new ProcessStartInfo("http://www.emulator-home.example"));
       e.Handled = true;
+    }
+
+    private void menuVICWindow_Click(object sender, RoutedEventArgs e)
+    {
+      if (m_vicWindow == null)
+      {
+        m_vicWindow = new VICWindow(m_computer, CommandContinue, CommandStep);
+        m_vicWindow.Owner = this;
+        m_vicWindow.Closed += delegate { m_vicWindow = null; };
+      }
+      m_vicWindow.Show();
+      m_vicWindow.Activate();
+    }
+
+    private void menuKeyboard_Click(object sender, RoutedEventArgs e)
+    {
+      if (m_keyboardWindow == null)
+      {
+        m_keyboardWindow = new KeyboardWindow(key_OnButton);
+        m_keyboardWindow.Owner = this;
+        m_keyboardWindow.Closed += delegate { m_keyboardWindow = null; };
+      }
+      m_keyboardWindow.Show();
+      m_keyboardWindow.Activate();
     }
 
     private void menuInfo_Click(object sender, RoutedEventArgs e)

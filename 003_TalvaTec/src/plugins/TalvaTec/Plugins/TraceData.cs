@@ -29,6 +29,13 @@ namespace TalvaTec
 				return m_level;
 			}
 		}
+		public YACEEffects.Debugging.TraceLevel LevelName
+		{
+			get
+			{
+				return (YACEEffects.Debugging.TraceLevel)m_level;
+			}
+		}
 		public string System
 		{
 			get

@@ -825,9 +825,9 @@ namespace TalvaTec
 					0x03 + oscIndex * 7,
 					bits(m_oscPulse[oscIndex], 0xf00, -8));
 
-			labelOSC1Pulsewidth.Content = String.Format("{0}={1}%", m_oscPulse[0], m_audioSID.audioDataToFrequence(m_oscPulse[0]));
-			labelOSC2Pulsewidth.Content = String.Format("{0}={1}%", m_oscPulse[1], m_audioSID.audioDataToFrequence(m_oscPulse[1]));
-			labelOSC3Pulsewidth.Content = String.Format("{0}={1}%", m_oscPulse[2], m_audioSID.audioDataToFrequence(m_oscPulse[2]));
+			labelOSC1Pulsewidth.Content = String.Format("{0}={1}%", m_oscPulse[0], m_audioSID.audioDataToPulseWidth(m_oscPulse[0]));
+			labelOSC2Pulsewidth.Content = String.Format("{0}={1}%", m_oscPulse[1], m_audioSID.audioDataToPulseWidth(m_oscPulse[1]));
+			labelOSC3Pulsewidth.Content = String.Format("{0}={1}%", m_oscPulse[2], m_audioSID.audioDataToPulseWidth(m_oscPulse[2]));
 		}
 		private void updateOSCFrequence(int oscIndex)
 		{
