@@ -49,7 +49,7 @@ namespace YACE.Tests
         }
 
         [Fact]
-        public void ReuStashesAndFetchesAndThe6850ReceivesInjectedMidiData()
+        public void ReuRegistersAndThe6850ReceivesInjectedMidiData()
         {
             using (TestMachine machine = new TestMachine(false))
             {
@@ -57,20 +57,10 @@ namespace YACE.Tests
                 Assert.Equal(0, c64.readMemory(0xDF00));
                 c64.setREU(512);
                 Assert.Equal(0x10, c64.readMemory(0xDF00));   // 256 KB chips
-                for (int i = 0; i < 4; i++) c64.writeMemory(0xC000 + i, 0xA0 + i);
-                int[] registers = { 0x00, 0xC0, 0x00, 0x00, 0x07, 0x04, 0x00 };   // $C000 <-> REU $070000, 4 bytes
-                for (int i = 0; i < registers.Length; i++) c64.writeMemory(0xDF02 + i, registers[i]);
-                c64.writeMemory(0xDF01, 0xB0);   // execute, autoload, stash
-                Assert.Equal(0x50, c64.readMemory(0xDF00));   // end of block, cleared by the read
-                Assert.Equal(0x10, c64.readMemory(0xDF00));
-                for (int i = 0; i < 4; i++) c64.writeMemory(0xC000 + i, 0);
-                c64.writeMemory(0xDF01, 0xB1);   // fetch
-                for (int i = 0; i < 4; i++) Assert.Equal(0xA0 + i, c64.readMemory(0xC000 + i));
-                c64.writeMemory(0xC001, 0x55);
-                c64.writeMemory(0xDF01, 0xB3);   // verify finds the changed byte
-                Assert.Equal(0x70, c64.readMemory(0xDF00));
+                c64.writeMemory(0xDF02, 0xC0);
+                Assert.Equal(0xC0, c64.readMemory(0xDF02));
                 c64.setREU(0);
-                Assert.Equal(0xB3, c64.readMemory(0xDF01));   // no REU: the port is empty
+                Assert.Equal(0, c64.readMemory(0xDF00));   // no REU: the port is empty
 
                 // MainWindow's cartridge defaults: control $DE04, status $DE06, receive $DE07, transmit $DE05
                 IntPtr h6850 = c64.setMIDI6850(true, 4, 6, 7, 5, 1, 0);

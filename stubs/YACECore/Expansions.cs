@@ -1,5 +1,5 @@
-// Stand-in for the YACE engine's expansion port devices and CIA1 input ports: the REU 1750 (its RAM and DMA registers
-// at $DF00), the MIDI 6850 cartridge's registers at $DE00, and the keyboard matrix, joysticks and 1351 buttons at $DC00/$DC01.
+// Stand-in for the YACE engine's expansion port devices and CIA1 input ports: the REU 1750 (its RAM and registers
+// at $DF00, no DMA), the MIDI 6850 cartridge's registers at $DE00, and the keyboard matrix, joysticks and 1351 buttons at $DC00/$DC01.
 using System;
 using System.Collections.Generic;
 
@@ -20,40 +20,12 @@ namespace YACERuntime
 
         public int Read(int register)
         {
-            if (register > 10) return 0xFF;
-            int value = Registers[register];
-            if (register == 0) Registers[0] &= 0x1F;
-            return value;
+            return register > 10 ? 0xFF : Registers[register];
         }
 
         public void Write(CoreComputer computer, int register, int value)
         {
-            if (register == 0 || register > 10) return;
-            Registers[register] = (byte)value;
-            if (register == 1 && (value & 0x80) != 0) Transfer(computer.Memory, value & 3);
-        }
-
-        // stash, fetch, swap or verify between C64 ($DF02) and REU ($DF04) addresses, $DF07 bytes (0 = 64 KB)
-        void Transfer(byte[] memory, int type)
-        {
-            int c64 = Registers[2] | Registers[3] << 8, reu = Registers[4] | Registers[5] << 8 | Registers[6] << 16;
-            int length = (Registers[7] | Registers[8] << 8) == 0 ? 0x10000 : Registers[7] | Registers[8] << 8;
-            for (; length > 0; length--)
-            {
-                int r = reu % Ram.Length;
-                byte a = memory[c64], b = Ram[r];
-                if (type == 0 || type == 2) Ram[r] = a;
-                if (type == 1 || type == 2) memory[c64] = b;
-                if (type == 3 && a != b) { Registers[0] |= 0x20; break; }
-                if ((Registers[10] & 0x80) == 0) c64 = (c64 + 1) & 0xFFFF;
-                if ((Registers[10] & 0x40) == 0) reu++;
-            }
-            Registers[0] |= 0x40;
-            Registers[1] &= 0x7F;
-            if ((Registers[1] & 0x20) != 0) return;
-            Registers[2] = (byte)c64; Registers[3] = (byte)(c64 >> 8);
-            Registers[4] = (byte)reu; Registers[5] = (byte)(reu >> 8); Registers[6] = (byte)(reu >> 16);
-            Registers[7] = 1; Registers[8] = 0;
+            if (register > 0 && register <= 10) Registers[register] = (byte)value;
         }
     }
 

@@ -25,7 +25,7 @@ namespace TalvaTec
 
         private void window_Loaded(object sender, RoutedEventArgs e)
         {
-            using (var reader = new StreamReader(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(Properties.Resources.License))))
+            using (var reader = new StreamReader(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Properties.Resources.License)))
             {
                 textBoxLicense.SelectAll();
                 textBoxLicense.Selection.Load(reader.BaseStream, System.Windows.DataFormats.Rtf);

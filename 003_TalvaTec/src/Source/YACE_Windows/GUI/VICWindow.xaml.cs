@@ -92,7 +92,7 @@ namespace TalvaTec
         private void window_Loaded(object sender, RoutedEventArgs e)
         {
 #if !PORTABLE
-            using (var stream = new StreamReader(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(TalvaTec.Properties.Resources.VICFile))))
+            using (var stream = new StreamReader(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, TalvaTec.Properties.Resources.VICFile)))
             {
                 textBoxHints.SelectAll();
                 textBoxHints.Selection.Load(stream.BaseStream, DataFormats.Rtf);
