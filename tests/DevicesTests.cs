@@ -210,6 +210,14 @@ namespace YACE.Tests
                 c64.disableScreenLineBreaks();
                 Assert.Single(recorder.Debugs, entry => entry.EndsWith("Rasterline"));
 
+                // screenshot: the next frame as a 24 bit BMP, its bottom row in the border colour
+                string bmp = Path.Combine(machine.Folder, "frame.bmp");
+                c64.saveNextFrame(bmp);
+                Assert.True(Recorder.WaitFor(() => File.Exists(bmp) && new FileInfo(bmp).Length == 54 + 504 * 3 * 312));
+                byte[] image = File.ReadAllBytes(bmp);
+                Assert.Equal(new byte[] { (byte)'B', (byte)'M' }, image.Take(2));
+                Assert.Equal(new byte[] { 0x2B, 0x37, 0x68 }, image.Skip(54).Take(3));
+
                 // screen trace: bad lines of $D011's Y scroll, video matrix reads from $D018 with their colour RAM
                 Assert.Equal(0, c64.getScreenBufferStates()[0x33, 22].States);
                 c64.enableScreenTrace(true);
