@@ -69,7 +69,7 @@ namespace YACERuntime
             SP = 0xFD;
             P = 0x24;
             A = X = Y = 0;
-            Module1.trace(this, 0, enumTraceLevel.TraceInf, string.Format("Reset, PC=${0:X4}", PC));
+            Module1.trace(this, 0, enumTraceLevel.TraceInf, "Reset, PC=${0:X4}", PC);
         }
 
         public unsafe void RaiseDebug(DebuggerState state, int address, string reason, string message)
@@ -77,7 +77,7 @@ namespace YACERuntime
             if (state == DebuggerState.DebuggerBreak)
             {
                 Paused = true;
-                Module1.trace(this, 0, enumTraceLevel.TraceInf, string.Format("Break at ${0:X4}: {1} {2}", address, reason, message));
+                Module1.trace(this, 0, enumTraceLevel.TraceInf, "Break at ${0:X4}: {1} {2}", address, reason, message);
             }
             IntPtr pReason = Marshal.StringToHGlobalAnsi(reason ?? "");
             IntPtr pMessage = Marshal.StringToHGlobalAnsi(message ?? "");
@@ -102,7 +102,7 @@ namespace YACERuntime
         public virtual int Read(int address)
         {
             address &= 0xFFFF;
-            Module1.trace(this, TraceModules.Length - 1, enumTraceLevel.TraceDebug, string.Format("Read ${0:X4}", address));
+            Module1.trace(this, TraceModules.Length - 1, enumTraceLevel.TraceDebug, "Read ${0:X4}", address);
             if (ReadBreakpoints.Contains(address)) RaiseDebug(DebuggerState.DebuggerBreak, address, "MemoryRead", string.Format("Read ${0:X4}", address));
             return Memory[address];
         }
@@ -111,7 +111,7 @@ namespace YACERuntime
         {
             address &= 0xFFFF;
             Memory[address] = (byte)value;
-            Module1.trace(this, TraceModules.Length - 1, enumTraceLevel.TraceDebug, string.Format("Write ${0:X4}=${1:X2}", address, value & 0xFF));
+            Module1.trace(this, TraceModules.Length - 1, enumTraceLevel.TraceDebug, "Write ${0:X4}=${1:X2}", address, value & 0xFF);
             if (WriteBreakpoints.Contains(address)) RaiseDebug(DebuggerState.DebuggerBreak, address, "MemoryWrite", string.Format("Write ${0:X4}=${1:X2}", address, value & 0xFF));
         }
 

@@ -1,5 +1,5 @@
-// Stand-in for the YACE engine's expansion port devices and CIA1 input ports: the REU 1750 (its RAM and registers
-// at $DF00, no DMA), the MIDI 6850 cartridge's registers at $DE00, and the keyboard matrix, joysticks and 1351 buttons at $DC00/$DC01.
+// Stand-in for the YACE engine's expansion port devices and CIA1 input ports: the REU 1750 (its registers
+// at $DF00, no RAM, no DMA), the MIDI 6850 cartridge's registers at $DE00, and the keyboard matrix, joysticks and 1351 buttons at $DC00/$DC01.
 using System;
 using System.Collections.Generic;
 
@@ -8,12 +8,10 @@ namespace YACERuntime
     internal class CoreREU
     {
         public ulong Handle;
-        public readonly byte[] Ram;
         public readonly byte[] Registers = new byte[11];
 
         public CoreREU(int sizeKB)
         {
-            Ram = new byte[sizeKB * 1024];
             Registers[0] = (byte)(sizeKB >= 256 ? 0x10 : 0);
             Handle = Handles.Add(this);
         }

@@ -22,7 +22,6 @@ namespace YACERuntime
         public readonly Dictionary<ulong, int> PortDevices = new Dictionary<ulong, int>();
         public readonly uint[] KeyMatrix = new uint[8];
         public readonly int[] Joysticks = new int[3];
-        public int PotX = 0xFF, PotY = 0xFF;
         public bool Stereo;
         public IntPtr FileLibrary;
         public CoreRenderWindow Window;

@@ -329,7 +329,7 @@ namespace YACERuntime
                 Module1.trace(system, system.TraceModules.Length - 1, enumTraceLevel.TraceWarning, "Mount failed: " + e.Message);
                 return 0;
             }
-            Module1.trace(system, system.TraceModules.Length - 1, enumTraceLevel.TraceInf, string.Format("Mounted {0}: {1} entries", fileNameAndPath, disc.Entries.Count));
+            Module1.trace(system, system.TraceModules.Length - 1, enumTraceLevel.TraceInf, "Mounted {0}: {1} entries", fileNameAndPath, disc.Entries.Count);
             if (disc.Image != null && drive != null)
             {
                 disc.Drive = drive;
@@ -378,7 +378,7 @@ namespace YACERuntime
             Array.Copy(data, 0, computer.Memory, address, length);
             computer.Memory[0x2D] = computer.Memory[0xAE] = (byte)end;
             computer.Memory[0x2E] = computer.Memory[0xAF] = (byte)(end >> 8);
-            Module1.trace(computer, computer.TraceModules.Length - 1, enumTraceLevel.TraceInf, string.Format("Loaded {0} at ${1:X4}-${2:X4}", entry.Name, address, end - 1));
+            Module1.trace(computer, computer.TraceModules.Length - 1, enumTraceLevel.TraceInf, "Loaded {0} at ${1:X4}-${2:X4}", entry.Name, address, end - 1);
         }
 
         // a cartridge taken out leaves the memory its chips covered as it was

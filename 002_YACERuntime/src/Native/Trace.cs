@@ -51,15 +51,24 @@ internal partial class Module1
         Handles.Get<CoreSystem>(hSystem).TraceLevels[moduleIndex] = level;
     }
 
-    // a message of the given level, traced when the module's level lets it through
-    internal static unsafe void trace(CoreSystem system, int moduleIndex, enumTraceLevel level, string message)
+    // a message of the given level, formatted and traced only when the module's level lets it through
+    internal static unsafe void trace(CoreSystem system, int moduleIndex, enumTraceLevel level, string format, params object[] args)
     {
         if (isTracing(system.Handle, moduleIndex, level) == 0) return;
 
+        string message = args.Length == 0 ? format : string.Format(format, args);
         sbyte letter = (sbyte)"-DVIWE"[(int)level];
         string moduleName = system.TraceModules[moduleIndex];
         uint cycle = system.Clock == null ? 0 : system.Clock.Cycles;
-        traceCallback(system.Handle, letter, nativeString(system.Name), nativeString(moduleName), cycle, system.PC, nativeString(message));
+        IntPtr pMessage = Marshal.StringToHGlobalAnsi(message);
+        try
+        {
+            traceCallback(system.Handle, letter, nativeString(system.Name), nativeString(moduleName), cycle, system.PC, (sbyte*)pMessage);
+        }
+        finally
+        {
+            Marshal.FreeHGlobal(pMessage);
+        }
 
         if (!string.IsNullOrEmpty(s_traceFilePath))
         {

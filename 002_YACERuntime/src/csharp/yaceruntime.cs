@@ -770,16 +770,12 @@ namespace YACERuntime
   }
   public static void saveState(YACERuntime.Configuration context, YACERuntime.Computer computer, YACERuntime.Clock clock, YACERuntime.DiscDrive[] discDrives)
   {
-   ulong[] hDrives = new ulong[discDrives.Length];
-   for (int index = 0; index < discDrives.Length; index++)
-    hDrives[index] = (ulong)discDrives[index].getSystemHandle();
+   ulong[] hDrives = Array.ConvertAll(discDrives, discDrive => (ulong)discDrive.getSystemHandle());
    YACERuntime.NativeMethods.saveState((ulong)context.getSystemHandle(), (ulong)computer.getSystemHandle(), (ulong)clock.getSystemHandle(), hDrives);
   }
   public static int loadState(YACERuntime.Configuration context, ref YACERuntime.Computer computer, ref YACERuntime.Clock clock, ref YACERuntime.DiscDrive[] discDrives)
   {
-   ulong[] hDrives = new ulong[discDrives.Length];
-   for (int index = 0; index < discDrives.Length; index++)
-    hDrives[index] = (ulong)discDrives[index].getSystemHandle();
+   ulong[] hDrives = Array.ConvertAll(discDrives, discDrive => (ulong)discDrive.getSystemHandle());
    return YACERuntime.NativeMethods.loadState((ulong)context.getSystemHandle(), (ulong)computer.getSystemHandle(), (ulong)clock.getSystemHandle(), hDrives);
   }
   public static unsafe void startup()
