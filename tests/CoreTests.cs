@@ -156,6 +156,11 @@ namespace YACE.Tests
                 Assert.Contains("Reset, PC=$FCE2", log);
                 Assert.Contains("Break at $FCE2: Pause", log);
                 Assert.False(File.Exists(Path.Combine(machine.Folder, "log-1541-8.log")));
+
+                // a log folder that was removed: the message reaches the callback, the file is skipped
+                YACERuntime.YACE.setTraceFilePath(Path.Combine(machine.Folder, "removed"));
+                machine.Computer.reset();
+                Assert.Equal("I C64 CPU Reset, PC=$FCE2", recorder.Traces.Last());
             }
         }
 
@@ -188,6 +193,37 @@ namespace YACE.Tests
             finally
             {
                 File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void PresetKeepsTheViewSettings()
+        {
+            using (TestMachine machine = new TestMachine())
+            {
+                Configuration config = new Configuration(Path.Combine(machine.Folder, "YACE.cfg"));
+                Configuration views = config.createContext("3D").createContext("Views");
+                int mode = RenderWindow3D.FindDisplayMode(1280, 720, 60, 1, false);
+                using (RenderWindow3D window = new RenderWindow3D(false, mode, false, machine.Computer.getSystemHandle(), machine.Drive8.getSystemHandle(), machine.Drive9.getSystemHandle(), views.getSystemHandle()))
+                {
+                    window.SetViewMode(RenderWindow3D.DisplayMode.ScreenWith3D);
+                    views.createContext("Camera").writeString("Position", "1.5,2,-3");
+                    string preset = Path.Combine(machine.Folder, "view.y3d");
+                    window.SavePreset(preset);
+
+                    window.SetViewMode(RenderWindow3D.DisplayMode.Edit3D);
+                    views.getContext("Camera").writeString("Position", "0,0,0");
+                    views.writeString("Other", "x");
+                    window.LoadPreset(preset);
+                    Assert.Equal((int)RenderWindow3D.DisplayMode.ScreenWith3D, views.readInt("ViewMode"));
+                    Assert.Equal("1.5,2,-3", views.getContext("Camera").readString("Position"));
+                    Assert.Null(views.readString("Other"));
+
+                    // a missing preset changes nothing
+                    window.SetViewMode(RenderWindow3D.DisplayMode.Flat2DEmu);
+                    window.LoadPreset(Path.Combine(machine.Folder, "missing.y3d"));
+                    Assert.Equal((int)RenderWindow3D.DisplayMode.Flat2DEmu, views.readInt("ViewMode"));
+                }
             }
         }
 

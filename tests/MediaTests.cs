@@ -92,6 +92,10 @@ namespace YACE.Tests
                 disc8.injectFile(machine.Computer, 0);
                 Assert.Equal(first, Memory(machine.Computer, 0x0801, 300));
                 Assert.Contains("DriveTrack=32", recorder.Infos);
+                machine.Drive8.setWriteProtection(false);   // the drive reads it at VIA2 port B bit 4, low while protected
+                int unprotected = machine.Drive8.readMemory(0x1C00) & 0x10;
+                machine.Drive8.setWriteProtection(true);
+                Assert.Equal(new[] { 0x10, 0 }, new[] { unprotected, machine.Drive8.readMemory(0x1C00) & 0x10 });
 
                 // the drive's disc as G64 (GCR tracks), mounted into drive 9 with the same directory and files
                 string g64 = Path.Combine(machine.Folder, "copy.g64");
@@ -102,11 +106,14 @@ namespace YACE.Tests
                 disc9.injectFile(machine.Computer, 1);
                 Assert.Equal(second, Memory(machine.Computer, 0xC000, 100));
 
-                // a formatted empty disc, then ejected; a powered-off drive doesn't spin
+                // an unformatted empty disc (as blank as a D64 of zeros), then ejected; a powered-off drive doesn't spin
                 recorder.Infos.Clear();
                 machine.Drive8.insertEmptyDisc();
                 Assert.Equal("DiskModified=1", recorder.Infos.Last());
                 Assert.Equal(0, machine.Drive8.saveDiscG64(g64));
+                Assert.True(disc9.mount(machine.Computer, machine.Drive9, Write(machine, "blank.d64", new byte[174848])));
+                Assert.Equal(0, machine.Drive9.saveDiscG64(d64 + ".g64"));
+                Assert.Equal(File.ReadAllBytes(d64 + ".g64"), File.ReadAllBytes(g64));
                 Assert.True(disc9.mount(machine.Computer, null, g64));
                 Assert.Empty(disc9.getFiles());
                 machine.Drive8.ejectDisk();

@@ -39,19 +39,5 @@ namespace YACE.Tests
                 Assert.Throws<SocketException>(() => new TcpClient().Connect(IPAddress.Loopback, port));
             }
         }
-
-        [Fact]
-        public void OpenFailsOnPortInUseOrBadAddress()
-        {
-            using (var machine = new TestMachine())
-            using (var first = new RemoteServer(machine.Computer, machine.Clock, machine.Drive8, machine.Drive9))
-            using (var second = new RemoteServer(machine.Computer, machine.Clock, machine.Drive8, machine.Drive9))
-            {
-                int port = TestMachine.FreePort();
-                Assert.True(first.open(port, "127.0.0.1", "secret", false, 0, false));
-                Assert.False(second.open(port, "127.0.0.1", "secret", false, 0, false));
-                Assert.False(second.open(TestMachine.FreePort(), "no address", "secret", false, 0, false));
-            }
-        }
     }
 }

@@ -66,7 +66,7 @@ namespace YACE.Tests
         C64.setMemoryWriteBreakpoint(0xD020);
         C64.setOperationAddressName(0xEA81, ""IRQ"");
         C64.setOperationAddressComment(0xEA81, ""IRQ Routine"");
-        C64.sendText(""run\n"");
+        C64.sendText(""RUN\n"");
         C64.setTraceLevelInfo(C64.getTraceModules()[0]);
         Drive8.writeMemory(0x0300, (byte)(C64.readMemory(0xC000) + 1));
         Drive8.setMemoryReadBreakpoint(0x1800);

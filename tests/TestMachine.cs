@@ -13,12 +13,17 @@ namespace YACE.Tests
     public class Recorder : ICallback
     {
         public readonly List<string> Debugs = new List<string>(), Traces = new List<string>(), Infos = new List<string>();
-        public int Frames;
+        public int Frames, Rasterline, RasterCycle;
         public IntPtr LastBuffer;
 
         public void debug(IntPtr source, ICallback.DebugState debuggerState, int address, int rasterline, int rasterCycle, string reason, string message)
         {
-            lock (Debugs) Debugs.Add(string.Format("{0} {1:X4} {2}", debuggerState, address, reason));
+            lock (Debugs)
+            {
+                Debugs.Add(string.Format("{0} {1:X4} {2}", debuggerState, address, reason));
+                Rasterline = rasterline;
+                RasterCycle = rasterCycle;
+            }
         }
         public void info(IntPtr source, int key, IntPtr data)
         {

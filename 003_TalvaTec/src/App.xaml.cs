@@ -18,7 +18,7 @@ namespace TalvaTec
       MainWindow window = new MainWindow();
 
       // the ROM setup at the start restarts the program and shuts this one down
-      if (!Dispatcher.HasShutdownStarted)
+      if (!window.Restarting)
       {
         window.Show();
       }

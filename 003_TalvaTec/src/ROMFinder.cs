@@ -223,6 +223,10 @@ namespace TalvaTec
                     missingFiles++;
                 }
             }
+            while (m_currentFileUrlIndex < m_fileUrls.Count && File.Exists(Path.Combine(m_destFolder, Path.GetFileName(m_fileUrls[m_currentFileUrlIndex]))))
+            {
+                m_currentFileUrlIndex++;
+            }
             if (missingFiles == 0 || m_currentFileUrlIndex == m_fileUrls.Count)
             {
                 IsRunning = false;

@@ -84,7 +84,7 @@ namespace YACERuntime
             try
             {
                 int line = Clock == null ? 0 : (int)(Clock.Cycles / (uint)Clock.CyclesPerLine % (uint)Clock.Lines);
-                int lineCycle = Clock == null ? 0 : (int)(Clock.Cycles % (uint)Clock.CyclesPerLine);
+                int lineCycle = Clock == null ? 0 : (int)(Clock.Cycles % (uint)Clock.CyclesPerLine) * 2 + 1;
                 Module1.debuggerCallback(Handle, state, address, line, lineCycle, (sbyte*)pReason, (sbyte*)pMessage);
             }
             finally

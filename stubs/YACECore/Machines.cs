@@ -59,6 +59,8 @@ namespace YACERuntime
         public override void Frame()
         {
             NativeMethods.feedKeyboardBuffer(this);
+            // screen trace: the machine stops after every frame
+            if (ScreenTrace && !Paused) RaiseDebug(DebuggerState.DebuggerBreak, PC, "Frame", "");
             ICallback renderer = Renderer;
             string frameFile = NextFrameFile;
             CoreRenderWindow window = Window;
@@ -77,7 +79,11 @@ namespace YACERuntime
                 if (frameFile != null)
                 {
                     NextFrameFile = null;
-                    System.IO.File.WriteAllBytes(frameFile, NativeMethods.frameToBmp(FrameBuffer, FrameWidth, FrameHeight));
+                    try { System.IO.File.WriteAllBytes(frameFile, NativeMethods.frameToBmp(FrameBuffer, FrameWidth, FrameHeight)); }
+                    catch (Exception e) when (NativeMethods.mediaError(e))
+                    {
+                        Module1.trace(this, 1, enumTraceLevel.TraceWarning, "Screenshot failed: " + e.Message);
+                    }
                 }
                 if (window != null) window.Frame(FrameBuffer, FrameWidth, FrameHeight);
             }
@@ -102,6 +108,14 @@ namespace YACERuntime
             Array.Copy(LoadRom(romC000, 0x2000), 0, Memory, 0xC000, 0x2000);
             Array.Copy(LoadRom(romE000, 0x2000), 0, Memory, 0xE000, 0x2000);
             Reset();
+        }
+
+        // VIA2 port B bit 4 reads the disc's write protection, low while protected
+        public override int Read(int address)
+        {
+            int value = base.Read(address);
+            if ((address & 0xFFFF) != 0x1C00) return value;
+            return WriteProtected ? value & ~0x10 : value | 0x10;
         }
 
         public void Insert(string name, byte[] disc)

@@ -45,6 +45,7 @@ namespace YACERuntime
             }
             catch (SocketException) { }
             catch (ObjectDisposedException) { }
+            catch (InvalidOperationException) { }
         }
 
         // a client's first line is the password: a wrong one ends the connection, a right one keeps it open until the client leaves

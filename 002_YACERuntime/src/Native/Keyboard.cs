@@ -5,11 +5,11 @@ namespace YACERuntime
 {
     internal static unsafe partial class NativeMethods
     {
-        // ASCII to PETSCII as the C64 keyboard types it: lower case letters unshifted, upper case shifted, a RETURN for each new line
+        // ASCII to PETSCII as the C64 keyboard types it: both cases of a letter type the unshifted letter key, a RETURN for each new line
         internal static byte asciiToPetscii(char ascii)
         {
             if (ascii >= 'a' && ascii <= 'z') return (byte)(ascii - 'a' + 0x41);
-            if (ascii >= 'A' && ascii <= 'Z') return (byte)(ascii - 'A' + 0xC1);
+            if (ascii >= 'A' && ascii <= 'Z') return (byte)ascii;
             if (ascii == '\n') return 0x0D;
             return (byte)ascii;
         }

@@ -274,31 +274,7 @@ namespace YACERuntime
             return stream.ToArray();
         }
 
-        // a formatted disc: BAM on 18/0 (all but 18/0 and 18/1 free), an empty directory on 18/1
-        static byte[] emptyD64()
-        {
-            byte[] image = new byte[683 * 256];
-            int bam = sectorOffset(image, 18, 0);
-            image[bam] = 18;
-            image[bam + 1] = 1;
-            image[bam + 2] = 0x41;
-            for (int track = 1; track <= 35; track++)
-            {
-                uint map = ((1u << sectorsOnTrack(track)) - 1) & (track == 18 ? ~3u : ~0u);
-                image[bam + track * 4] = (byte)(sectorsOnTrack(track) - (track == 18 ? 2 : 0));
-                image[bam + track * 4 + 1] = (byte)map;
-                image[bam + track * 4 + 2] = (byte)(map >> 8);
-                image[bam + track * 4 + 3] = (byte)(map >> 16);
-            }
-            for (int index = 0x90; index <= 0xAA; index++) image[bam + index] = 0xA0;
-            Encoding.ASCII.GetBytes("EMPTY", 0, 5, image, bam + 0x90);
-            Encoding.ASCII.GetBytes("00", 0, 2, image, bam + 0xA2);
-            Encoding.ASCII.GetBytes("2A", 0, 2, image, bam + 0xA5);
-            image[bam + 256 + 1] = 0xFF;
-            return image;
-        }
-
-        static bool mediaError(Exception e)
+        internal static bool mediaError(Exception e)
         {
             return e is IOException || e is InvalidDataException || e is UnauthorizedAccessException || e is ArgumentException || e is NotSupportedException;
         }
@@ -393,7 +369,7 @@ namespace YACERuntime
         internal static void insertEmptyDisc(ulong hSystem)
         {
             CoreDrive drive = NativeMethods.drive(hSystem);
-            drive.Insert("", emptyD64());
+            drive.Insert("", new byte[683 * 256]);
             DriveMechanics.Access(drive, new[] { 18 });
             drive.Modified = true;
             drive.RaiseInfo(EmulationSystem.InfoKey.DiskModified, 1);

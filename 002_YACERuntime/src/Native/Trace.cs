@@ -74,8 +74,12 @@ internal partial class Module1
         {
             lock (s_strings)
             {
-                File.AppendAllText(Path.Combine(s_traceFilePath, "log-" + system.Name + ".log"),
-                    string.Format("{0} {1,10} {2:X4} {3}: {4}{5}", (char)letter, cycle, system.PC, moduleName, message, Environment.NewLine));
+                try
+                {
+                    File.AppendAllText(Path.Combine(s_traceFilePath, "log-" + system.Name + ".log"),
+                        string.Format("{0} {1,10} {2:X4} {3}: {4}{5}", (char)letter, cycle, system.PC, moduleName, message, Environment.NewLine));
+                }
+                catch (Exception e) when (NativeMethods.mediaError(e)) { }
             }
         }
     }

@@ -462,7 +462,7 @@ namespace TalvaTec
 				return;
 			}
 
-			string localPath = Path.Combine(m_rootCollection[0].LocalPath, Path.GetFileName(m_selectedEntry.Uri.AbsolutePath));
+			string localPath = Path.Combine(m_rootCollection[0].LocalPath, Path.GetFileName(m_selectedEntry.Uri.LocalPath));
 			if (m_downloadTasks.Count == 0)
 			{
 				m_cancelDownloads = new CancellationTokenSource();

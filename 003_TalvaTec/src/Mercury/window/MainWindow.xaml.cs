@@ -1595,6 +1595,7 @@ namespace TalvaTec
       {
         if (MessageBox.Show(this, Properties.Resources.RequireRestart, Properties.Resources.RequireRestartTitle, MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK)
         {
+          Restarting = true;
           Process.Start(Application.ResourceAssembly.Location);
           Application.Current.Shutdown();
         }
@@ -2151,8 +2152,9 @@ namespace TalvaTec
         MessageBox.Show(this, Properties.Resources.SetupROMs, Properties.Resources.SetupROMsTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
         CommandConfigurations.Execute(null);
 
-        if (Dispatcher.HasShutdownStarted) return;
+        if (Restarting) return;
 
+        Restarting = true;
         Process.Start(Application.ResourceAssembly.Location);
         Application.Current.Shutdown();
         return;
@@ -4108,6 +4110,13 @@ namespace TalvaTec
     public static readonly DependencyProperty ViewToolbarSpeedProperty = DependencyProperty.Register("ViewToolbarSpeed", typeof(bool), typeof(MainWindow), new PropertyMetadata(true));
     public static readonly DependencyProperty ViewToolbarJoystickProperty = DependencyProperty.Register("ViewToolbarJoystick", typeof(bool), typeof(MainWindow), new PropertyMetadata(true));
     public static readonly DependencyProperty ViewToolbarCaptureProperty = DependencyProperty.Register("ViewToolbarCapture", typeof(bool), typeof(MainWindow), new PropertyMetadata(true));
+
+    // set when this copy has started a new one and shuts down
+    public bool Restarting
+    {
+      get;
+      private set;
+    }
 
     public bool ServerActive
     {
