@@ -83,8 +83,8 @@ namespace YACERuntime
             IntPtr pMessage = Marshal.StringToHGlobalAnsi(message ?? "");
             try
             {
-                int line = Clock == null ? 0 : (int)(Clock.Cycles / (uint)Clock.CyclesPerLine % (uint)Clock.Lines);
-                int lineCycle = Clock == null ? 0 : (int)(Clock.Cycles % (uint)Clock.CyclesPerLine) * 2 + 1;
+                int line = Clock == null ? 0 : Clock.Rasterline(Clock.Cycles);
+                int lineCycle = Clock == null ? 0 : Clock.RasterCycle(Clock.Cycles);
                 Module1.debuggerCallback(Handle, state, address, line, lineCycle, (sbyte*)pReason, (sbyte*)pMessage);
             }
             finally
@@ -138,6 +138,10 @@ namespace YACERuntime
         public int Frequency { get { return NTSC ? 1022727 : 985248; } }
         public int Lines { get { return NTSC ? 263 : 312; } }
         public int CyclesPerLine { get { return NTSC ? 65 : 63; } }
+
+        // where the beam stands at a cycle: its raster line, and the half cycle in that line at which the CPU runs
+        public int Rasterline(uint cycle) { return (int)(cycle / (uint)CyclesPerLine % (uint)Lines); }
+        public int RasterCycle(uint cycle) { return (int)(cycle % (uint)CyclesPerLine) * 2 + 1; }
 
         public void Start()
         {
@@ -200,7 +204,7 @@ namespace YACERuntime
                 if (lineBreak != null)
                 {
                     Cycles = after;
-                    lineBreak.RaiseDebug(DebuggerState.DebuggerBreak, lineBreak.PC, "Rasterline", string.Format("Rasterline {0}", after / (uint)CyclesPerLine % (uint)Lines));
+                    lineBreak.RaiseDebug(DebuggerState.DebuggerBreak, lineBreak.PC, "Rasterline", string.Format("Rasterline {0}", Rasterline(after)));
                     continue;
                 }
                 Cycles = after;

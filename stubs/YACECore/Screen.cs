@@ -99,7 +99,7 @@ namespace YACERuntime
                 return new ScreenBufferState(states, "", address.ToString("X4"), new[] { Memory[0xD800 + index] & 0x0F });
             }
             uint beam = Clock.Cycles;
-            bool cpu = line == beam / Clock.CyclesPerLine % Clock.Lines && column == beam % Clock.CyclesPerLine * 2 + 1;
+            bool cpu = line == Clock.Rasterline(beam) && column == Clock.RasterCycle(beam);
             return new ScreenBufferState(states, cpu ? string.Format("${0:X4}", PC) : "", "", new int[0]);
         }
     }

@@ -9,7 +9,6 @@ namespace YACERuntime
         internal static byte asciiToPetscii(char ascii)
         {
             if (ascii >= 'a' && ascii <= 'z') return (byte)(ascii - 'a' + 0x41);
-            if (ascii >= 'A' && ascii <= 'Z') return (byte)ascii;
             if (ascii == '\n') return 0x0D;
             return (byte)ascii;
         }
