@@ -256,6 +256,13 @@ namespace YACE.Tests
                 Assert.Contains("DiskChanged=1", recorder.Infos);
 
                 Assert.NotEqual(0, YACERuntime.YACE.loadState(new Configuration(Path.Combine(machine.Folder, "none.yace")), ref computer, ref clock, ref drives));
+
+                // a state without drive 9 loads nothing
+                Configuration drive8Only = new Configuration(Path.Combine(machine.Folder, "drive8.yace"));
+                YACERuntime.YACE.saveState(drive8Only, computer, clock, new[] { machine.Drive8 });
+                computer.writeMemory(0x0400, 1);
+                Assert.Equal(2, YACERuntime.YACE.loadState(drive8Only, ref computer, ref clock, ref drives));
+                Assert.Equal(1, computer.readMemory(0x0400));
             }
         }
 

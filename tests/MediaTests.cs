@@ -124,6 +124,7 @@ namespace YACE.Tests
                 Assert.True(disc8.mount(machine.Computer, machine.Drive8, d64));
                 Assert.Equal(new[] { "DiskChanged=1" }, recorder.Infos);
                 machine.Drive8.powerOn();
+                library.Dispose();   // and once more at the end of the using block, as callers may
             }
         }
 

@@ -28,6 +28,7 @@ namespace YACERuntime
         private void destroy()
         {
             Module1.deleteSystemClock((ulong)((System.IntPtr)m_clockHandle).ToInt64());
+            m_clockHandle = System.IntPtr.Zero;
         }
 
         public void Dispose()

@@ -55,10 +55,16 @@ namespace YACERuntime
             }
         }
 
+        static bool hasSystem(ConfigurationNode state, CoreSystem system)
+        {
+            ConfigurationNode context = state.Context(system.Name, false);
+            return context != null && context.Values.ContainsKey("Memory") && context.Values.ContainsKey("Registers");
+        }
+
         static bool loadSystem(ConfigurationNode state, CoreSystem system)
         {
             ConfigurationNode context = state.Context(system.Name, false);
-            if (context == null || !context.Values.ContainsKey("Memory") || !context.Values.ContainsKey("Registers")) return false;
+            if (!hasSystem(state, system)) return false;
             Array.Copy(Convert.FromBase64String(context.Values["Memory"]), system.Memory, 0x10000);
             int[] registers = Array.ConvertAll(context.Values["Registers"].Split(','), int.Parse);
             system.A = registers[0];
@@ -99,6 +105,8 @@ namespace YACERuntime
             ConfigurationNode state = Handles.Get<ConfigurationNode>(hContext).Context("State", false);
             if (state == null || !state.Values.ContainsKey("Cycle")) return 1;
             CoreClock clock = Handles.Get<CoreClock>(hClock);
+            // every drive's state is there before the computer's is loaded
+            if (Array.Exists(hDrives, hDrive => !hasSystem(state, drive(hDrive)))) return 2;
             if (!loadSystem(state, computer(hComputer))) return 2;
             foreach (ulong hDrive in hDrives)
                 if (!loadSystem(state, drive(hDrive))) return 2;

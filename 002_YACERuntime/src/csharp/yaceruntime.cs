@@ -176,6 +176,7 @@ namespace YACERuntime
      m_6850Handle = 0;
     }
     YACERuntime.NativeMethods.deleteComputer((ulong)m_systemHandle);
+    m_systemHandle = IntPtr.Zero;
    }
   }
   public void Dispose()
@@ -341,6 +342,7 @@ namespace YACERuntime
    if (disposing)
    {
     YACERuntime.NativeMethods.deleteDiscDrive1541((ulong)m_computer.getSystemHandle(), (ulong)m_systemHandle);
+    m_systemHandle = IntPtr.Zero;
    }
   }
   public void Dispose()
@@ -745,6 +747,7 @@ namespace YACERuntime
     {
      YACERuntime.NativeMethods.destructFileLibrary(pFileLibrary);
      YACERuntime.NativeMethods.delete((void*)pFileLibrary);
+     m_pFileLibrary = null;
     }
    }
   }
