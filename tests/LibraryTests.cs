@@ -89,6 +89,7 @@ namespace YACE.Tests
                 new object[] { g.Name, g.Filename, g.Extension, g.Year, g.Publisher, g.Cracker, g.Category, g.Joystick1, g.Joystick2, g.PAL, g.NTSC });
             Assert.Equal(new[] { "Boulder Dash", "Elite" }, new GdbDirectory(null, new List<string> { "By name" }, con).EnumerateFiles().Select(f => f.Name));
             Assert.Empty(Dirs(con, "By genre", "Nothing", "By year"));
+            Assert.Empty(Dirs(con, "By colour"));
 
             Assert.Throws<OdbcException>(() => Dirs("Driver={NoSuchDriver}", "By year"));
         }
@@ -111,6 +112,7 @@ namespace YACE.Tests
             var e = await Assert.ThrowsAnyAsync<Exception>(() => GdbDirectory.Download(CancellationToken.None, "http://127.0.0.1:" + port + "/games/none.zip", missing));
             Assert.Contains("404", e.ToString());
             await Assert.ThrowsAnyAsync<Exception>(() => GdbDirectory.Download(CancellationToken.None, "http://127.0.0.1:" + TestMachine.FreePort() + "/a.zip", missing));
+            await Assert.ThrowsAsync<UriFormatException>(() => GdbDirectory.Download(CancellationToken.None, "no address", missing));
             Assert.False(File.Exists(missing));
         }
 
@@ -144,6 +146,7 @@ namespace YACE.Tests
             string missing = Path.Combine(m_dir, "none.t64");
             Assert.Contains("550", (await Assert.ThrowsAnyAsync<Exception>(() => FtpDirectory.Download(CancellationToken.None, "ftp://127.0.0.1:" + port + "/none.t64", missing))).ToString());
             await Assert.ThrowsAnyAsync<Exception>(() => FtpDirectory.Download(CancellationToken.None, "ftp://127.0.0.1:" + TestMachine.FreePort() + "/x.t64", missing));
+            await Assert.ThrowsAsync<UriFormatException>(() => FtpDirectory.Download(CancellationToken.None, "no address", missing));
             Assert.False(File.Exists(missing));
         }
     }

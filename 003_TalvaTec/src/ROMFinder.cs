@@ -114,6 +114,7 @@ namespace TalvaTec
             string fileName = Path.GetFileName(fileUrl);
             m_destFileName = Path.Combine(m_destFolder, fileName);
 
+            m_webClient?.Dispose();
             m_webClient = new WebClient();
             IWebProxy proxy = WebRequest.DefaultWebProxy;
             proxy.Credentials = CredentialCache.DefaultCredentials;
@@ -178,12 +179,14 @@ namespace TalvaTec
             {
                 try
                 {
-                    ZipFile.ExtractToDirectory(downloadedFile, m_destFolder);
                     using (ZipArchive archive = ZipFile.Open(downloadedFile, ZipArchiveMode.Read))
                     {
                         foreach (ZipArchiveEntry file in archive.Entries)
                         {
-                            unzipFiles.Add(Path.Combine(m_destFolder, file.Name));
+                            string destFile = Path.Combine(m_destFolder, file.Name);
+                            // a ROM that is already there is kept; a folder entry has no name
+                            if (file.Name.Length > 0 && !File.Exists(destFile)) file.ExtractToFile(destFile);
+                            unzipFiles.Add(destFile);
                         }
                     }
                     try

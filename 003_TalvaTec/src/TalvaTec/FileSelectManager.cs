@@ -273,12 +273,21 @@ namespace TalvaTec
 
 		void ExecuteStop(GUICommand command, object executeParameter, GUICommand.GUICommandExecuteEventArgs e)
 		{
+			bool building = m_building;
 			StopDownloadTasks();
 			StopBuildTask();
 
 			if (m_searchMode)
 			{
 				SetSearchText("");				
+			}
+			else if (building)
+			{
+				// a stopped listing stays as far as it got
+				m_building = false;
+				UpdateCommands();
+				UpdateActionTextSync("", "");
+				return;
 			}
 			UpdateLibraryEntries();
 		}
@@ -709,7 +718,8 @@ namespace TalvaTec
 			StopBuildTask();
 
 			UpdateCurrentRelativePath();
-			CurrentLibraryEntries.Clear();
+			// queued behind the entries that the stopped listing already posted
+			Dispatcher.BeginInvoke(new VoidDelegate(CurrentLibraryEntries.Clear));
 
 			UriBuilder uri = new UriBuilder(CurrentRootPath);
 			m_building = true;
@@ -885,6 +895,7 @@ namespace TalvaTec
 
 			if (string.IsNullOrWhiteSpace(m_gamebaseConnection))
 			{
+				UpdateActionTextSync("", "");
 				return;
 			}
 

@@ -87,7 +87,7 @@ namespace TalvaTec
             {
                 FtpWebRequest r1 = WebRequest.Create(path) as FtpWebRequest;
                 r1.Method = WebRequestMethods.Ftp.ListDirectory;
-                FtpWebResponse ftpResponseList = (FtpWebResponse)r1.GetResponse();
+                using FtpWebResponse ftpResponseList = (FtpWebResponse)r1.GetResponse();
                 Stream responseStreamList = ftpResponseList.GetResponseStream();
                 StreamReader readerList = new StreamReader(responseStreamList);
                 while (!readerList.EndOfStream)
@@ -100,7 +100,7 @@ namespace TalvaTec
 
                 FtpWebRequest r2 = WebRequest.Create(path) as FtpWebRequest;
                 r2.Method = WebRequestMethods.Ftp.ListDirectoryDetails;
-                FtpWebResponse ftpResponseDetails = (FtpWebResponse)r2.GetResponse();
+                using FtpWebResponse ftpResponseDetails = (FtpWebResponse)r2.GetResponse();
                 Stream responseStreamDetails = ftpResponseDetails.GetResponseStream();
                 StreamReader readerDetails = new StreamReader(responseStreamDetails);
                 while (!readerDetails.EndOfStream)
@@ -173,9 +173,9 @@ namespace TalvaTec
                     }).Unwrap();
                 }, c).Unwrap();
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                return null;
+                return Task.FromException(e);
             }
         }
     }

@@ -284,7 +284,7 @@ namespace TalvaTec
                 {
                     o = o.Find(s);
                     if (o == null)
-                        break;
+                        return;
                     if (o.Criteria == OrderCriteria.ByName)
                         break;
                 }
@@ -305,7 +305,7 @@ namespace TalvaTec
                 using (OdbcConnection conn = new OdbcConnection(gamebaseCon))
                 {
                     conn.Open();
-                    OdbcCommand comm = new OdbcCommand(o.GetSqlQuery(sqlWhere.ToString()), conn);
+                    using OdbcCommand comm = new OdbcCommand(o.GetSqlQuery(sqlWhere.ToString()), conn);
                     for (int i = 0; i < sqlParameters.Count; i++)
                         comm.Parameters.AddWithValue("@p" + i, sqlParameters[i]);
 
@@ -384,9 +384,9 @@ namespace TalvaTec
                     }).Unwrap();
                 }, c).Unwrap();
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                return null;
+                return Task.FromException(e);
             }
         }
     }

@@ -36,8 +36,11 @@ namespace TalvaTec
         {
             get
             {
-                FileVersionInfo fvi = Process.GetCurrentProcess().MainModule.FileVersionInfo;
-                return string.Format("{0}", fvi.ProductVersion);
+                using (Process process = Process.GetCurrentProcess())
+                {
+                    FileVersionInfo fvi = process.MainModule.FileVersionInfo;
+                    return string.Format("{0}", fvi.ProductVersion);
+                }
             }
         }
 
@@ -45,8 +48,11 @@ namespace TalvaTec
         {
             get
             {
-                FileVersionInfo fvi = Process.GetCurrentProcess().MainModule.FileVersionInfo;
-                return string.Format("{0}", fvi.LegalCopyright);
+                using (Process process = Process.GetCurrentProcess())
+                {
+                    FileVersionInfo fvi = process.MainModule.FileVersionInfo;
+                    return string.Format("{0}", fvi.LegalCopyright);
+                }
             }
         }
     }

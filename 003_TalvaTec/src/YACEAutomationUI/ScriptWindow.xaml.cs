@@ -82,6 +82,8 @@ namespace TalvaTec
             if (sample != null && textBoxScript.CaretPosition != null)
             {
                 textBoxScript.CaretPosition.InsertTextInRun(sample);
+                m_isDocumentChanged = true;
+                UpdateTitle();
                 textBoxScript.Focus();
             }
         }
@@ -98,6 +100,8 @@ namespace TalvaTec
             if (member != null && textBoxScript.CaretPosition != null)
             {
                 textBoxScript.CaretPosition.InsertTextInRun(member.GetCode());
+                m_isDocumentChanged = true;
+                UpdateTitle();
                 textBoxScript.Focus();
             }
         }
@@ -113,6 +117,8 @@ namespace TalvaTec
             if (text != null && textBoxScript.CaretPosition != null)
             {
                 textBoxScript.CaretPosition.InsertTextInRun(text + ".");
+                m_isDocumentChanged = true;
+                UpdateTitle();
                 textBoxScript.Focus();
             }
         }
@@ -713,7 +719,7 @@ namespace TalvaTec
                 }
                 if (result == MessageBoxResult.Yes)
                 {
-                    saveCurrentDocument(false);
+                    e.Cancel = !saveCurrentDocument(false);
                 }
             }
         }

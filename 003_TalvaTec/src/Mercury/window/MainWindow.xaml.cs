@@ -2439,7 +2439,7 @@ namespace TalvaTec
         }
         else
         {
-          device.Dispose();
+          m_directInputList.Add(device);
 
           comboBoxJoystick1.Items.Add(String.Format("{0} - Offline", list.Value));
           comboBoxJoystick2.Items.Add(String.Format("{0} - Offline", list.Value));
@@ -4221,7 +4221,7 @@ namespace TalvaTec
 
       RegisterClass(appPath, hkcu_software_classes, "YACE.Disk", new List<ShellCommand>() 
       { new ShellCommand("open", "Open with YACE in Drive 8", "-8 -f"), 
-        new ShellCommand("open", "Open with YACE in Drive 9", "-9 -f")});
+        new ShellCommand("drive9", "Open with YACE in Drive 9", "-9 -f")});
       
       RegisterClass(appPath, hkcu_software_classes, "YACE.Prg", new List<ShellCommand>()
       { new ShellCommand("open", "Open with YACE", "-i -f") });
@@ -4247,7 +4247,7 @@ namespace TalvaTec
 
       foreach (ShellCommand shellCommand in shellCommands)
       {
-        shellKey.CreateSubKey("open");
+        shellKey.CreateSubKey(shellCommand.Name);
         RegistryKey openKey = shellKey.OpenSubKey(shellCommand.Name, true);
         openKey.SetValue("", shellCommand.Description);
         

@@ -11,7 +11,7 @@ namespace TalvaTec
 			var sorted = collection.OrderBy(x => x).ToList();
 			for (var i = 0; i < sorted.Count(); i++)
 			{
-				collection.Move(collection.IndexOf(sorted[i]), i);
+				collection.Move(collection.Skip(i).ToList().IndexOf(sorted[i]) + i, i);
 			}
 		}
 

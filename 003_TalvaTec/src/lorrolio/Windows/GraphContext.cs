@@ -443,6 +443,7 @@ namespace TalvaTec
 
 		protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
 		{
+			base.OnRenderSizeChanged(sizeInfo);
 			m_cpuTextPosition = new Point(4, sizeInfo.NewSize.Height - 12);
 		}
 	}

@@ -12,7 +12,7 @@ namespace TalvaTec
   /// </summary>
   public class GUICommand : NamedDependencyObject, ICommand
   {
-    private static readonly TraceSource TRACECommand = new TraceSource("GUICommand");
+    private static readonly TraceSource TRACECommand = new TraceSource("GUICommand", SourceLevels.Error);
 
     #region Fields
 
@@ -451,6 +451,10 @@ namespace TalvaTec
           if (OnError != null)
           {
             OnError(this, parameter, e.Message);
+          }
+          else
+          {
+            TRACECommand.TraceEvent(TraceEventType.Error, 1904, "The command [{0}] failed: {1}", Name, e.Message);
           }
         }
       }

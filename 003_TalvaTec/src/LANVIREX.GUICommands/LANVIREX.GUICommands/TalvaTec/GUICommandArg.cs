@@ -10,7 +10,7 @@ namespace TalvaTec
   /// </summary>
   public class GUICommandArg<TParameter> : NamedDependencyObject, ICommand
   {
-    private static readonly TraceSource TRACECommand = new TraceSource("GUICommand");
+    private static readonly TraceSource TRACECommand = new TraceSource("GUICommand", SourceLevels.Error);
 
     #region Fields
 
@@ -421,6 +421,10 @@ namespace TalvaTec
           if (OnError != null)
           {
             OnError(this, (TParameter)parameter, e.Message);
+          }
+          else
+          {
+            TRACECommand.TraceEvent(TraceEventType.Error, 1904, "The command [{0}] failed: {1}", Name, e.Message);
           }
         }
       }

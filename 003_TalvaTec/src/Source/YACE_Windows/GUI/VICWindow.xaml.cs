@@ -206,7 +206,6 @@ namespace TalvaTec
             var cell = sender as GraphContext;
             if (cell != null)
             {
-                m_selectedGraphContext = cell;
                 cell.Marked = !cell.Marked;
             }
         }

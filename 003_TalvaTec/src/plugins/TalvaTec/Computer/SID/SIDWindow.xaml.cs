@@ -77,6 +77,7 @@ namespace TalvaTec
 			m_audioSID = new AudioSID(computer);
 			InitializeComponent();
 			m_refreshTimer.Elapsed += m_refreshTimer_Elapsed;
+			Closed += (sender, e) => m_refreshTimer.Dispose();
 
 		}
 		public bool OSC3Off

@@ -143,7 +143,7 @@ namespace TalvaTec.Controls
             if (imageSources == null)
                 return;
 
-            bool use2chars = ((CharCodeDefault < 512) || (!String.IsNullOrEmpty(Text1))) && ((CharCodeShift < 512) || (!String.IsNullOrEmpty(Text2))) ;
+            bool use2chars = ((CharCodeShift < 512) || (!String.IsNullOrEmpty(Text1))) && ((CharCodeDefault < 512) || (!String.IsNullOrEmpty(Text2))) ;
             if (use2chars)
             {
                 m_image1.Margin = new Thickness(0, 1, 0, 0);
@@ -185,6 +185,7 @@ namespace TalvaTec.Controls
                 Grid.SetRowSpan(m_text2, 2);
             }
             
+            m_image1.Visibility = m_image2.Visibility = m_text1.Visibility = m_text2.Visibility = Visibility.Hidden;
             if (CharCodeShift < 512)
             {
                 m_image1.Source = imageSources[CharCodeShift];
