@@ -162,7 +162,16 @@ namespace TalvaTec
                 return r.GetResponseAsync().ContinueWith(x =>
                 {
                     Stream ftpResponseStream = x.Result.GetResponseStream();
-                    FileStream fs = new FileStream(destFile, FileMode.CreateNew);
+                    FileStream fs;
+                    try
+                    {
+                        fs = new FileStream(destFile, FileMode.CreateNew);
+                    }
+                    catch (Exception)
+                    {
+                        ftpResponseStream.Dispose();
+                        throw;
+                    }
                     return ftpResponseStream.CopyToAsync(fs, 4096, c).ContinueWith(t =>
                     {
                         fs.Dispose();

@@ -373,7 +373,16 @@ namespace TalvaTec
                 return r.GetResponseAsync().ContinueWith(x =>
                 {
                     Stream httpResponseStream = x.Result.GetResponseStream();
-                    FileStream fs = new FileStream(destFile, FileMode.CreateNew);
+                    FileStream fs;
+                    try
+                    {
+                        fs = new FileStream(destFile, FileMode.CreateNew);
+                    }
+                    catch (Exception)
+                    {
+                        httpResponseStream.Dispose();
+                        throw;
+                    }
                     return httpResponseStream.CopyToAsync(fs, 4096, c).ContinueWith(t =>
                     {
                         fs.Dispose();

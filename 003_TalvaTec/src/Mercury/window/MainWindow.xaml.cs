@@ -3761,16 +3761,18 @@ namespace TalvaTec
 
     void YACERuntime.ICallback.info(IntPtr source, int key, IntPtr data)
     {
-      if (m_window3D != null) m_window3D.Notify(source, key, data);
+      RenderWindow3D window3D = m_window3D;
+      if (window3D != null) window3D.Notify(source, key, data);
 
       this.Dispatcher.BeginInvoke(new Action<IntPtr, int, IntPtr>(onInfo), source, key, data);
     }
 
     void YACERuntime.ICallback.trace(IntPtr source, sbyte level, String systemName, String moduleName, Int32 cycle, Int32 opCodePointer, String message)
     {
-      if (m_traceWindow != null)
+      TraceWindow traceWindow = m_traceWindow;
+      if (traceWindow != null)
       {
-        m_traceWindow.Trace(source, level, systemName, moduleName, cycle, opCodePointer, message);
+        traceWindow.Trace(source, level, systemName, moduleName, cycle, opCodePointer, message);
       }
     }
 
@@ -4190,11 +4192,15 @@ namespace TalvaTec
       hkcu_software_classes.CreateSubKey(".yace");
       RegistryKey hkcu_software_classes_yaceSubKey = hkcu_software_classes.OpenSubKey(".yace", true);
       hkcu_software_classes_yaceSubKey.SetValue("", "YACE");
+      hkcu_software_classes_yaceSubKey.Close();
 
       RegistryKey hkcr_yace = Registry.ClassesRoot.CreateSubKey(".yace");
       RegistryKey hkcr_yace_shellex = hkcr_yace.CreateSubKey("shellex");
       RegistryKey hkcr_yace_shellex_icon = hkcr_yace_shellex.CreateSubKey("{E357FCCD-A995-4576-B01F-234630154E96}");
       hkcr_yace_shellex_icon.SetValue("", "{97B42F3F-DFB6-4D4A-AF91-C2AFDA688417}");
+      hkcr_yace_shellex_icon.Close();
+      hkcr_yace_shellex.Close();
+      hkcr_yace.Close();
 
       hkcu_software_classes.CreateSubKey(".d64");
       RegistryKey hkcu_software_classes_d64Key = hkcu_software_classes.OpenSubKey(".d64", true);
