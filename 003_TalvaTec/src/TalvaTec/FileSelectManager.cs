@@ -1217,6 +1217,11 @@ namespace TalvaTec
 			{
 				Directory.CreateDirectory(extractPath);
 			}
+			else if (Directory.EnumerateFileSystemEntries(extractPath).Any())
+			{
+				// unzipped before: its files are there
+				return true;
+			}
 
 			return unzip(sourceFile, extractPath);
 		}

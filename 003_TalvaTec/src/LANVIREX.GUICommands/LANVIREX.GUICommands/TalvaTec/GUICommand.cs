@@ -127,7 +127,12 @@ namespace TalvaTec
       if(e.Property == CannotDescritionProperty)
       {
         // NOTE: GUICommand.CanExecute event is not raised when CannotDescrition was changed after GUICommand.CanExecute raised...
-        UpdateCommand();
+        // A command with an OnCanExecute handler sets it in CanExecute itself: asking again from here would not end
+        // while two sources of the command (e.g. two parameters) get different answers.
+        if (OnCanExecute == null)
+        {
+          UpdateCommand();
+        }
         if (CannotDescrition == null)
         {
           Description = m_description;

@@ -123,7 +123,11 @@ namespace TalvaTec
       base.OnPropertyChanged(e);
       if (e.Property == CannotDescritionProperty)
       {
-        UpdateCommand();
+        // an OnCanExecute handler sets it in CanExecute itself: asking again from here would not end
+        if (OnCanExecute == null)
+        {
+          UpdateCommand();
+        }
         if (CannotDescrition == null)
         {
           Description = m_description;
