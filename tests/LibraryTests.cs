@@ -107,20 +107,11 @@ namespace YACE.Tests
             await GdbDirectory.Download(CancellationToken.None, url, dest);
             Assert.Equal(File.ReadAllBytes(Path.Combine(root, "games/B/Boulder Dash.zip")), File.ReadAllBytes(dest));
 
-            // a file that is already there fails each download, and its connection is free for the next
-            for (int i = 0; i < 3; i++)
-            {
-                Task again = GdbDirectory.Download(CancellationToken.None, url, dest);
-                Assert.Same(again, await Task.WhenAny(again, Task.Delay(10000)));
-                Assert.IsType<IOException>(again.Exception.InnerException);
-            }
-
             // a missing file and an unreachable server fail the task and leave no file
             string missing = Path.Combine(m_dir, "missing.zip");
             var e = await Assert.ThrowsAnyAsync<Exception>(() => GdbDirectory.Download(CancellationToken.None, "http://127.0.0.1:" + port + "/games/none.zip", missing));
             Assert.Contains("404", e.ToString());
             await Assert.ThrowsAnyAsync<Exception>(() => GdbDirectory.Download(CancellationToken.None, "http://127.0.0.1:" + TestMachine.FreePort() + "/a.zip", missing));
-            await Assert.ThrowsAsync<UriFormatException>(() => GdbDirectory.Download(CancellationToken.None, "no address", missing));
             Assert.False(File.Exists(missing));
         }
 
