@@ -109,7 +109,7 @@ namespace YACEAutomation
         [ScriptElementCode("if ({0}.RegisterPC == 0x0000)\\n\\t{{\\n\\t}}", "C64|Drive8|Drive9")]
         public int RegisterPC
         {
-            get { return (int)m_system.getRegistersCPU().RegPC; }
+            get { return m_system.getRegistersCPU().RegPC; }
          }
 
         [ScriptElement("Get the stackpointer")]
@@ -149,7 +149,7 @@ namespace YACEAutomation
         [ScriptElementCode("if ({0}.FlagZ == true)\\n\\t{{\\n\\t}}", "C64|Drive8|Drive9")]
         public bool FlagZ
         {
-            get { return (bool)m_system.getRegistersCPU().FlagZ; }
+            get { return m_system.getRegistersCPU().FlagZ; }
         }
 
         [ScriptElement("Get the Negative flag")]
@@ -157,7 +157,7 @@ namespace YACEAutomation
         [ScriptElementCode("if ({0}.FlagN == true)\\n\\t{{\\n\\t}}", "C64|Drive8|Drive9")]
         public bool FlagN
         {
-            get { return (bool)m_system.getRegistersCPU().FlagN; }
+            get { return m_system.getRegistersCPU().FlagN; }
         }
 
         [ScriptElement("Get the oVerflow flag")]
@@ -165,7 +165,7 @@ namespace YACEAutomation
         [ScriptElementCode("if ({0}.FlagV == true)\\n\\t{{\\n\\t}}", "C64|Drive8|Drive9")]
         public bool FlagV
         {
-            get { return (bool)m_system.getRegistersCPU().FlagV; }
+            get { return m_system.getRegistersCPU().FlagV; }
         }
 
         [ScriptElement("Get the Interrupt flag")]
@@ -173,7 +173,7 @@ namespace YACEAutomation
         [ScriptElementCode("if ({0}.FlagI == true)\\n\\t{{\\n\\t}}", "C64|Drive8|Drive9")]
         public bool FlagI
         {
-            get { return (bool)m_system.getRegistersCPU().FlagI; }
+            get { return m_system.getRegistersCPU().FlagI; }
         }
 
         [ScriptElement("Get the Decimal flag")]
@@ -181,7 +181,7 @@ namespace YACEAutomation
         [ScriptElementCode("if ({0}.FlagD == true)\\n\\t{{\\n\\t}}", "C64|Drive8|Drive9")]
         public bool FlagD
         {
-            get { return (bool)m_system.getRegistersCPU().FlagD; }
+            get { return m_system.getRegistersCPU().FlagD; }
         }
 
         [ScriptElement("Get the Carry flag")]
@@ -189,7 +189,7 @@ namespace YACEAutomation
         [ScriptElementCode("if ({0}.FlagC == true)\\n\\t{{\\n\\t}}", "C64|Drive8|Drive9")]
         public bool FlagC
         {
-            get { return (bool)m_system.getRegistersCPU().FlagC; }
+            get { return m_system.getRegistersCPU().FlagC; }
         }
 
         [ScriptElement("Get the Break flag")]
@@ -197,7 +197,7 @@ namespace YACEAutomation
         [ScriptElementCode("if ({0}.FlagB == true)\\n\\t{{\\n\\t}}", "C64|Drive8|Drive9")]
         public bool FlagB
         {
-            get { return (bool)m_system.getRegistersCPU().FlagB; }
+            get { return m_system.getRegistersCPU().FlagB; }
         }
 
         [ScriptElement("Sets a breakpoint at the specified address")]
