@@ -69,7 +69,6 @@ namespace YACEAutomation
             if (m_assembly == null)
                 throw new Exception(String.Format("There's no script-assembly to create[{0}]", typeName));
 
-            Type assemblyType = m_assembly.GetType(typeName);
             object instance = m_assembly.CreateInstance(typeName, false, System.Reflection.BindingFlags.CreateInstance, null, args, null, null);
             
             return instance;
