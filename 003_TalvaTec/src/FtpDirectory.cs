@@ -85,40 +85,40 @@ namespace TalvaTec
 
             try
             {
-                FtpWebRequest r1 = WebRequest.Create(path) as FtpWebRequest;
-                r1.Method = WebRequestMethods.Ftp.ListDirectory;
-                using FtpWebResponse ftpResponseList = (FtpWebResponse)r1.GetResponse();
+                FtpWebRequest listRequest = WebRequest.Create(path) as FtpWebRequest;
+                listRequest.Method = WebRequestMethods.Ftp.ListDirectory;
+                using FtpWebResponse ftpResponseList = (FtpWebResponse)listRequest.GetResponse();
                 Stream responseStreamList = ftpResponseList.GetResponseStream();
                 StreamReader readerList = new StreamReader(responseStreamList);
                 while (!readerList.EndOfStream)
                 {
-                    string s = readerList.ReadLine();
-                    allNames.Add(" " + s);
+                    string line = readerList.ReadLine();
+                    allNames.Add(" " + line);
                 }
                 readerList.Close();
                 responseStreamList.Close();
 
-                FtpWebRequest r2 = WebRequest.Create(path) as FtpWebRequest;
-                r2.Method = WebRequestMethods.Ftp.ListDirectoryDetails;
-                using FtpWebResponse ftpResponseDetails = (FtpWebResponse)r2.GetResponse();
+                FtpWebRequest detailsRequest = WebRequest.Create(path) as FtpWebRequest;
+                detailsRequest.Method = WebRequestMethods.Ftp.ListDirectoryDetails;
+                using FtpWebResponse ftpResponseDetails = (FtpWebResponse)detailsRequest.GetResponse();
                 Stream responseStreamDetails = ftpResponseDetails.GetResponseStream();
                 StreamReader readerDetails = new StreamReader(responseStreamDetails);
                 while (!readerDetails.EndOfStream)
                 {
-                    string s = readerDetails.ReadLine();
+                    string line = readerDetails.ReadLine();
                     for (int i = 0; i < allNames.Count; i++)
                     {
-                        string sStr = allNames[i];
-                        int idx = s.LastIndexOf(sStr);
-                        if ((idx > 10) && (s.Substring(idx) == sStr))
+                        string name = allNames[i];
+                        int idx = line.LastIndexOf(name);
+                        if ((idx > 10) && (line.Substring(idx) == name))
                         {
-                            if (s[0] == 'd')
+                            if (line[0] == 'd')
                             {
-                                m_directories.Add(new FtpDirectoryInfo(sStr.Substring(1)));
+                                m_directories.Add(new FtpDirectoryInfo(name.Substring(1)));
                             }
                             else
                             {
-                                m_files.Add(new FtpFileInfo(sStr.Substring(1)));
+                                m_files.Add(new FtpFileInfo(name.Substring(1)));
                             }
                             allNames.RemoveAt(i);
                             break;
@@ -152,14 +152,14 @@ namespace TalvaTec
             return m_files;
         }
 
-        public static Task Download(CancellationToken c, string file, string destFile)
+        public static Task Download(CancellationToken cancellationToken, string file, string destFile)
         {
             try
             {
-                FtpWebRequest r = WebRequest.Create(file) as FtpWebRequest;
-                r.Method = WebRequestMethods.Ftp.DownloadFile;
+                FtpWebRequest request = WebRequest.Create(file) as FtpWebRequest;
+                request.Method = WebRequestMethods.Ftp.DownloadFile;
 
-                return r.GetResponseAsync().ContinueWith(x =>
+                return request.GetResponseAsync().ContinueWith(x =>
                 {
                     Stream ftpResponseStream = x.Result.GetResponseStream();
                     FileStream fs;
@@ -172,7 +172,7 @@ namespace TalvaTec
                         ftpResponseStream.Dispose();
                         throw;
                     }
-                    return ftpResponseStream.CopyToAsync(fs, 4096, c).ContinueWith(t =>
+                    return ftpResponseStream.CopyToAsync(fs, 4096, cancellationToken).ContinueWith(t =>
                     {
                         fs.Dispose();
                         ftpResponseStream.Dispose();
@@ -180,7 +180,7 @@ namespace TalvaTec
                             File.Delete(destFile);
                         return t;
                     }).Unwrap();
-                }, c).Unwrap();
+                }, cancellationToken).Unwrap();
             }
             catch (Exception e)
             {
