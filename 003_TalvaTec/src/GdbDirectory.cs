@@ -100,23 +100,23 @@ namespace TalvaTec
 
                 if (m_orderCiteria != OrderCriteria.ByName)
                 {
-                    foreach (OrderCriteria s in s_allOrderCriterias)
+                    foreach (OrderCriteria criteria in s_allOrderCriterias)
                     {
-                        if ((s != orderCiteria) && 
-                            !IsParent(m_parentOrderCriteriaElement, s)
+                        if ((criteria != orderCiteria) && 
+                            !IsParent(m_parentOrderCriteriaElement, criteria)
                             )
-                            m_childOrderCriteriaElements.Add(new OrderCriteriaElement(this, s));
+                            m_childOrderCriteriaElements.Add(new OrderCriteriaElement(this, criteria));
                     }
                 }
             }
 
-            private bool IsParent(OrderCriteriaElement orderCiteriaElement, OrderCriteria o)
+            private bool IsParent(OrderCriteriaElement orderCiteriaElement, OrderCriteria criteria)
             {
                 if (orderCiteriaElement == null)
                     return false;
-                if (orderCiteriaElement.m_orderCiteria == o)
+                if (orderCiteriaElement.m_orderCiteria == criteria)
                     return true;
-                return IsParent(orderCiteriaElement.m_parentOrderCriteriaElement, o);
+                return IsParent(orderCiteriaElement.m_parentOrderCriteriaElement, criteria);
             }
 
             public string DisplayName
@@ -244,10 +244,10 @@ namespace TalvaTec
 
             public OrderCriteriaElement Find(string pathPart)
             {
-                foreach (OrderCriteriaElement o in m_childOrderCriteriaElements)
+                foreach (OrderCriteriaElement child in m_childOrderCriteriaElements)
                 {
-                    if (o.DisplayName.Equals(pathPart, StringComparison.OrdinalIgnoreCase))
-                        return o;
+                    if (child.DisplayName.Equals(pathPart, StringComparison.OrdinalIgnoreCase))
+                        return child;
                 }
                 return null;
             }
@@ -270,46 +270,44 @@ namespace TalvaTec
 
         public GdbDirectory(Uri pathDb, List<string> relativePath, string gamebaseConnection)
         {
-            string gamebaseCon = gamebaseConnection;
-
             bool folderFile = false;
-            OrderCriteriaElement o = s_rootOrderCriteriaElement;
+            OrderCriteriaElement element = s_rootOrderCriteriaElement;
             StringBuilder sqlWhere = new StringBuilder();
             List<object> sqlParameters = new List<object>();
             sqlWhere.Append("(1=1)");
-            foreach (string s in relativePath)
+            foreach (string pathPart in relativePath)
             {
                 folderFile = !folderFile;
                 if (folderFile)
                 {
-                    o = o.Find(s);
-                    if (o == null)
+                    element = element.Find(pathPart);
+                    if (element == null)
                         return;
-                    if (o.Criteria == OrderCriteria.ByName)
+                    if (element.Criteria == OrderCriteria.ByName)
                         break;
                 }
                 else
                 {
                     sqlWhere.Append(" AND ");
-                    sqlWhere.AppendFormat(o.GetSqlFormat(), "?");
+                    sqlWhere.AppendFormat(element.GetSqlFormat(), "?");
                     int year;
-                    if (o.Criteria == OrderCriteria.ByYear && int.TryParse(s, out year))
+                    if (element.Criteria == OrderCriteria.ByYear && int.TryParse(pathPart, out year))
                         sqlParameters.Add(year);
                     else
-                        sqlParameters.Add(s);
+                        sqlParameters.Add(pathPart);
                 }
             }
             if (folderFile)
             {
                 // here we need to find relative files
-                using (OdbcConnection conn = new OdbcConnection(gamebaseCon))
+                using (OdbcConnection conn = new OdbcConnection(gamebaseConnection))
                 {
                     conn.Open();
-                    using OdbcCommand comm = new OdbcCommand(o.GetSqlQuery(sqlWhere.ToString()), conn);
+                    using OdbcCommand comm = new OdbcCommand(element.GetSqlQuery(sqlWhere.ToString()), conn);
                     for (int i = 0; i < sqlParameters.Count; i++)
                         comm.Parameters.AddWithValue("@p" + i, sqlParameters[i]);
 
-                    if (o.Criteria == OrderCriteria.ByName)
+                    if (element.Criteria == OrderCriteria.ByName)
                     {
                         using (OdbcDataReader rdr = comm.ExecuteReader())
                         {
@@ -347,9 +345,9 @@ namespace TalvaTec
             }
             else
             {
-                foreach (OrderCriteriaElement o2 in o.Children)
+                foreach (OrderCriteriaElement child in element.Children)
                 {
-                    m_directories.Add(new GdbDirectoryInfo(o2.DisplayName, o2.Criteria.ToString()));
+                    m_directories.Add(new GdbDirectoryInfo(child.DisplayName, child.Criteria.ToString()));
                 }
             }
         }
@@ -364,13 +362,13 @@ namespace TalvaTec
             return m_files;
         }
 
-        public static Task Download(CancellationToken c, string file, string destFile)
+        public static Task Download(CancellationToken cancellationToken, string file, string destFile)
         {
             try
             {
-                HttpWebRequest r = WebRequest.Create(file) as HttpWebRequest;
-                r.Method = WebRequestMethods.Http.Get;
-                return r.GetResponseAsync().ContinueWith(x =>
+                HttpWebRequest request = WebRequest.Create(file) as HttpWebRequest;
+                request.Method = WebRequestMethods.Http.Get;
+                return request.GetResponseAsync().ContinueWith(x =>
                 {
                     Stream httpResponseStream = x.Result.GetResponseStream();
                     FileStream fs;
@@ -383,7 +381,7 @@ namespace TalvaTec
                         httpResponseStream.Dispose();
                         throw;
                     }
-                    return httpResponseStream.CopyToAsync(fs, 4096, c).ContinueWith(t =>
+                    return httpResponseStream.CopyToAsync(fs, 4096, cancellationToken).ContinueWith(t =>
                     {
                         fs.Dispose();
                         httpResponseStream.Dispose();
@@ -391,7 +389,7 @@ namespace TalvaTec
                             File.Delete(destFile);
                         return t;
                     }).Unwrap();
-                }, c).Unwrap();
+                }, cancellationToken).Unwrap();
             }
             catch (Exception e)
             {
