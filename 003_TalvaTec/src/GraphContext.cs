@@ -429,7 +429,7 @@ namespace TalvaTec
 				x += 18;
 			}
 
-			if ((states & (long)0x80000000) != 0)
+			if ((states & 0x80000000) != 0)
 			{
 				drawingContext.DrawText(GetFormattedStatusText("*-", Brushes.Magenta), new Point(x, y));
 				x += 18;
