@@ -255,7 +255,7 @@ namespace TalvaTec
 				x += 18;
 			}
 
-			if ((states & 0x8) != 0)
+			if ((states & (long)ScreenBufferStateInfo.ReadyForNewBadline) != 0)
 			{
 				drawingContext.DrawText(GetFormattedStatusText("R>", Brushes.Magenta), new Point(x, y));
 				x += 18;
@@ -369,7 +369,7 @@ namespace TalvaTec
 				x += 18;
 			}
 
-			if ((states & 0x200000) != 0)
+			if ((states & (long)ScreenBufferStateInfo.ReadyForNewBadlineTerminated) != 0)
 			{
 				drawingContext.DrawText(GetFormattedStatusText("R<", Brushes.Magenta), new Point(x, y));
 				x += 18;
@@ -387,13 +387,13 @@ namespace TalvaTec
 				x += 18;
 			}
 
-			if ((states & 0x1000000) != 0)
+			if ((states & (long)ScreenBufferStateInfo.BadLineCondition) != 0)
 			{
 				drawingContext.DrawText(GetFormattedStatusText("B>", Brushes.Magenta), new Point(x, y));
 				x += 18;
 			}
 
-			if ((states & 0x2000000) != 0)
+			if ((states & (long)ScreenBufferStateInfo.BadLineConditionTerminated) != 0)
 			{
 				drawingContext.DrawText(GetFormattedStatusText("B<", Brushes.Magenta), new Point(x, y));
 				x += 18;
