@@ -331,16 +331,16 @@ namespace TalvaTec
                 Type[] types = assembly.GetTypes();
                 foreach (var type in types)
                 {
-                    var att = type.GetCustomAttribute<ScriptElementAttribute>();
-                    if (att != null)
+                    var typeAtt = type.GetCustomAttribute<ScriptElementAttribute>();
+                    if (typeAtt != null)
                     {
                         var isRoot = type == typeof(ScriptBase);
                         m_typeMembers.Add(type, new List<MemberInfo>());
                         MemberInfo[] members = type.GetMembers(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
                         foreach (var member in members)
                         {
-                            var att2 = member.GetCustomAttribute<ScriptElementAttribute>();
-                            if (att2 != null)
+                            var memberAtt = member.GetCustomAttribute<ScriptElementAttribute>();
+                            if (memberAtt != null)
                             {
                                 if (isRoot)
                                 {
@@ -407,9 +407,9 @@ namespace TalvaTec
                 var documentTextRange = new TextRange(textBoxScript.Document.ContentStart, textBoxScript.Document.ContentEnd);
                 documentTextRange.Save(memoryStream, DataFormats.Text);
                 memoryStream.Seek(0, SeekOrigin.Begin);
-                var arr = new byte[memoryStream.Length];
-                memoryStream.Read(arr, 0, arr.Length);
-                File.WriteAllBytes(scriptFile, arr);
+                var bytes = new byte[memoryStream.Length];
+                memoryStream.Read(bytes, 0, bytes.Length);
+                File.WriteAllBytes(scriptFile, bytes);
                 m_isDocumentChanged = false;
             }
             catch (Exception ex)
@@ -633,9 +633,9 @@ namespace TalvaTec
             {
                 if (position.GetPointerContext(LogicalDirection.Forward) == TextPointerContext.Text)
                 {
-                    string textun = position.GetTextInRun(LogicalDirection.Forward);
+                    string textRun = position.GetTextInRun(LogicalDirection.Forward);
                     //Find the starting index of any substring that matches "word"
-                    int indexInRun = textun.IndexOf(word);
+                    int indexInRun = textRun.IndexOf(word);
                     if (indexInRun >= 0)
                     {
                         TextPointer start = position.GetPositionAtOffset(indexInRun);
