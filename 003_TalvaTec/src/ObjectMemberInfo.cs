@@ -46,13 +46,13 @@ namespace TalvaTec
         {
             if (m_memberInfo.MemberType == MemberTypes.Property)
             {
-                var t = ScriptWindow.GetUnderlyingType(m_memberInfo);
-                return string.Format("{1} : {0}", t.Name, m_memberInfo.Name);
+                var type = ScriptWindow.GetUnderlyingType(m_memberInfo);
+                return string.Format("{1} : {0}", type.Name, m_memberInfo.Name);
             }
-            var rt = ScriptWindow.GetUnderlyingType(m_memberInfo);
-            if (rt != null)
+            var returnType = ScriptWindow.GetUnderlyingType(m_memberInfo);
+            if (returnType != null)
             {
-                return string.Format("{1}() : {0}", rt.Name, m_memberInfo.Name);
+                return string.Format("{1}() : {0}", returnType.Name, m_memberInfo.Name);
             }
 
             return m_memberInfo.Name;
@@ -60,12 +60,12 @@ namespace TalvaTec
 
         public int CompareTo(object obj)
         {
-            ObjectMemberInfo c = obj as ObjectMemberInfo;
-            if (null == c)
+            ObjectMemberInfo other = obj as ObjectMemberInfo;
+            if (null == other)
             {
                 return 0;
             }
-            return m_memberInfo.Name.CompareTo(c.m_memberInfo.Name);
+            return m_memberInfo.Name.CompareTo(other.m_memberInfo.Name);
         }
 
         internal string GetCode()
@@ -77,12 +77,12 @@ namespace TalvaTec
             if (m_memberInfo.MemberType == MemberTypes.Method)
             {
                 StringBuilder sb = new StringBuilder();
-                if (m_memberInfo is MethodInfo mi)
+                if (m_memberInfo is MethodInfo method)
                 {
-                    ParameterInfo[] l = mi.GetParameters();
-                    foreach (ParameterInfo pa in l)
+                    ParameterInfo[] parameters = method.GetParameters();
+                    foreach (ParameterInfo parameter in parameters)
                     {
-                        sb.AppendFormat("{0}<{1}:{2}>", sb.Length>0 ? ", " : "", pa.Name, pa.ParameterType.Name);
+                        sb.AppendFormat("{0}<{1}:{2}>", sb.Length>0 ? ", " : "", parameter.Name, parameter.ParameterType.Name);
                     }
                 }
                 return string.Format("{0}({1})", m_memberInfo.Name, sb.ToString());
