@@ -19,8 +19,8 @@ namespace TalvaTec.Converters
         
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            char val = (char)(sbyte)value;
-            switch (val)
+            char level = (char)(sbyte)value;
+            switch (level)
             {
                 case 'D':
                     return System.Windows.Media.Brushes.Gray;
