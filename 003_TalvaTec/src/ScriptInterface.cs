@@ -314,8 +314,8 @@ namespace TalvaTec
                 return false;
             }
 
-            var o = assemblyLoader.Create("Script");
-            if (null == o)
+            var script = assemblyLoader.Create("Script");
+            if (null == script)
             {
                 m_compilerErrors = new CompilerError[]
                 {
@@ -325,7 +325,7 @@ namespace TalvaTec
                 m_scriptDomain = null;
                 return false;
             }
-            m_scriptBase = o as YACEAutomation.ScriptBase;
+            m_scriptBase = script as YACEAutomation.ScriptBase;
 
             if (null == m_scriptBase)
             {
