@@ -903,22 +903,22 @@ namespace TalvaTec
 
 			try
 			{
-				foreach (var dName in gdbDirectory.EnumerateDirectories())
+				foreach (var directory in gdbDirectory.EnumerateDirectories())
 				{
 					if (m_cancelBuild.Token.IsCancellationRequested)
 					{
 						return;
 					}
 					Uri addUri = enumUri;
-					releativePath.Add(dName.DisplayName);
+					releativePath.Add(directory.DisplayName);
 					
 					if (!m_searchMode)
 					{
-						AddFolderEntrySync(releativePath, dName.DisplayName, null, addUri);
+						AddFolderEntrySync(releativePath, directory.DisplayName, null, addUri);
 					}
-					else if (dName.DisplayName.IndexOf(m_searchText, StringComparison.OrdinalIgnoreCase) >= 0)
+					else if (directory.DisplayName.IndexOf(m_searchText, StringComparison.OrdinalIgnoreCase) >= 0)
 					{
-						AddFolderEntrySync(releativePath, dName.DisplayName, null, addUri);
+						AddFolderEntrySync(releativePath, directory.DisplayName, null, addUri);
 					}
 
 					if (m_searchMode)
@@ -929,53 +929,53 @@ namespace TalvaTec
 					releativePath.RemoveAt(releativePath.Count - 1);
 				}
 
-				foreach (var fName in gdbDirectory.EnumerateFiles())
+				foreach (var file in gdbDirectory.EnumerateFiles())
 				{
 					if (m_cancelBuild.Token.IsCancellationRequested)
 					{
 						return;
 					}
 
-					if (!string.IsNullOrEmpty(fName.Extension) && FileFilter.IndexOf(fName.Extension, StringComparison.OrdinalIgnoreCase) >= 0)
+					if (!string.IsNullOrEmpty(file.Extension) && FileFilter.IndexOf(file.Extension, StringComparison.OrdinalIgnoreCase) >= 0)
 					{
 						StringBuilder descriptionStringBuilder = new StringBuilder();
 
-						descriptionStringBuilder.AppendFormat("Genre: {0}\nYear: {1}\nPublisher: {2}\nCracker: {3}", fName.Category, fName.Year, fName.Publisher, fName.Cracker);
-						if (fName.Joystick1 && fName.Joystick2)
+						descriptionStringBuilder.AppendFormat("Genre: {0}\nYear: {1}\nPublisher: {2}\nCracker: {3}", file.Category, file.Year, file.Publisher, file.Cracker);
+						if (file.Joystick1 && file.Joystick2)
 						{
 							descriptionStringBuilder.Append("\nJoystick 1+2");
 						}
 						else
 						{
-							if (fName.Joystick1)
+							if (file.Joystick1)
 							{
 								descriptionStringBuilder.Append("\nJoystick 1");
 							}
-							if (fName.Joystick2)
+							if (file.Joystick2)
 							{
 								descriptionStringBuilder.Append("\nJoystick 2");
 							}
 						}
 
-						if (fName.PAL)
+						if (file.PAL)
 						{
 							descriptionStringBuilder.Append("\nPAL");
 						}
 
-						if (fName.NTSC)
+						if (file.NTSC)
 						{
 							descriptionStringBuilder.Append("\nNTSC");
 						}
 
-						Uri addUri = new Uri(Path.Combine(m_gamebaseDownloadPaths[0], fName.Filename));
+						Uri addUri = new Uri(Path.Combine(m_gamebaseDownloadPaths[0], file.Filename));
 						
 						if (!m_searchMode)
 						{
-							AddDownloadEntrySync(releativePath, fName.Name, descriptionStringBuilder.ToString(), addUri);
+							AddDownloadEntrySync(releativePath, file.Name, descriptionStringBuilder.ToString(), addUri);
 						}
-						else if (fName.Name.IndexOf(m_searchText, StringComparison.OrdinalIgnoreCase) >= 0)
+						else if (file.Name.IndexOf(m_searchText, StringComparison.OrdinalIgnoreCase) >= 0)
 						{
-							AddDownloadEntrySync(releativePath, fName.Name, descriptionStringBuilder.ToString(), addUri);
+							AddDownloadEntrySync(releativePath, file.Name, descriptionStringBuilder.ToString(), addUri);
 						}
 					}
 				}
@@ -1001,23 +1001,23 @@ namespace TalvaTec
 
 			try
 			{
-				foreach (var x in dirInfo.EnumerateDirectories())
+				foreach (var directory in dirInfo.EnumerateDirectories())
 				{
 					if (m_cancelBuild.Token.IsCancellationRequested)
 					{
 						return;
 					}
 
-					Uri addUri = new Uri(Path.Combine(enumUri.LocalPath, x.Name));
-					releativePath.Add(x.Name);
+					Uri addUri = new Uri(Path.Combine(enumUri.LocalPath, directory.Name));
+					releativePath.Add(directory.Name);
 
 					if (!m_searchMode)
 					{
-						AddFolderEntrySync(releativePath, x.Name, null, addUri);
+						AddFolderEntrySync(releativePath, directory.Name, null, addUri);
 					}
-					else if (x.Name.IndexOf(m_searchText, StringComparison.OrdinalIgnoreCase) >= 0)
+					else if (directory.Name.IndexOf(m_searchText, StringComparison.OrdinalIgnoreCase) >= 0)
 					{
-						AddFolderEntrySync(releativePath, x.Name, null, addUri);
+						AddFolderEntrySync(releativePath, directory.Name, null, addUri);
 					}
 
 					if (m_searchMode)
@@ -1028,25 +1028,25 @@ namespace TalvaTec
 					releativePath.RemoveAt(releativePath.Count - 1);
 				}
 
-				foreach (var x in dirInfo.EnumerateFiles())
+				foreach (var file in dirInfo.EnumerateFiles())
 				{
 					if (m_cancelBuild.Token.IsCancellationRequested)
 					{
 						return;
 					}
 
-					if (!string.IsNullOrEmpty(x.Extension) && FileFilter.IndexOf(x.Extension, StringComparison.OrdinalIgnoreCase) >= 0)
+					if (!string.IsNullOrEmpty(file.Extension) && FileFilter.IndexOf(file.Extension, StringComparison.OrdinalIgnoreCase) >= 0)
 					{
-						string description = string.Format("{0}KB", x.Length / 1024);
-						Uri addUri = new Uri(Path.Combine(enumUri.LocalPath, x.Name));
+						string description = string.Format("{0}KB", file.Length / 1024);
+						Uri addUri = new Uri(Path.Combine(enumUri.LocalPath, file.Name));
 
 						if (!m_searchMode)
 						{
-							AddFileEntrySync(releativePath, x.Name, description, addUri);
+							AddFileEntrySync(releativePath, file.Name, description, addUri);
 						}
-						else if (x.Name.IndexOf(m_searchText, StringComparison.OrdinalIgnoreCase) >= 0)
+						else if (file.Name.IndexOf(m_searchText, StringComparison.OrdinalIgnoreCase) >= 0)
 						{
-							AddFileEntrySync(releativePath, x.Name, description, addUri);
+							AddFileEntrySync(releativePath, file.Name, description, addUri);
 						}
 					}
 				}
@@ -1071,23 +1071,23 @@ namespace TalvaTec
 			FtpDirectory ftpDirectory = FtpDirectory.Create(enumUri.AbsoluteUri);
 			try
 			{
-				foreach (var x in ftpDirectory.EnumerateDirectories())
+				foreach (var directory in ftpDirectory.EnumerateDirectories())
 				{
 					if (m_cancelBuild.Token.IsCancellationRequested)
 					{
 						return;
 					}
 
-					Uri addUri = new Uri(Path.Combine(enumUri.AbsoluteUri, x.Name + "/"));
-					releativePath.Add(x.Name);
+					Uri addUri = new Uri(Path.Combine(enumUri.AbsoluteUri, directory.Name + "/"));
+					releativePath.Add(directory.Name);
 
 					if (!m_searchMode)
 					{
-						AddFolderEntrySync(releativePath, x.Name, null, addUri);
+						AddFolderEntrySync(releativePath, directory.Name, null, addUri);
 					}
-					else if (x.Name.IndexOf(m_searchText, StringComparison.OrdinalIgnoreCase) >= 0)
+					else if (directory.Name.IndexOf(m_searchText, StringComparison.OrdinalIgnoreCase) >= 0)
 					{
-						AddFolderEntrySync(releativePath, x.Name, null, addUri);
+						AddFolderEntrySync(releativePath, directory.Name, null, addUri);
 					}
 
 					if (m_searchMode)
@@ -1098,23 +1098,23 @@ namespace TalvaTec
 					releativePath.RemoveAt(releativePath.Count - 1);
 				}
 
-				foreach (var fName in ftpDirectory.EnumerateFiles())
+				foreach (var file in ftpDirectory.EnumerateFiles())
 				{
 					if (m_cancelBuild.Token.IsCancellationRequested)
 					{
 						return;
 					}
 
-					if (!string.IsNullOrEmpty(fName.Extension) && FileFilter.IndexOf(fName.Extension, StringComparison.OrdinalIgnoreCase) >= 0)
+					if (!string.IsNullOrEmpty(file.Extension) && FileFilter.IndexOf(file.Extension, StringComparison.OrdinalIgnoreCase) >= 0)
 					{
-						Uri addUri = new Uri(Path.Combine(enumUri.AbsoluteUri, fName.Name));
+						Uri addUri = new Uri(Path.Combine(enumUri.AbsoluteUri, file.Name));
 						if (!m_searchMode)
 						{
-							AddDownloadEntrySync(releativePath, fName.Name, null, addUri);
+							AddDownloadEntrySync(releativePath, file.Name, null, addUri);
 						}
-						else if (fName.Name.IndexOf(m_searchText, StringComparison.OrdinalIgnoreCase) >= 0)
+						else if (file.Name.IndexOf(m_searchText, StringComparison.OrdinalIgnoreCase) >= 0)
 						{
-							AddDownloadEntrySync(releativePath, fName.Name, null, addUri);
+							AddDownloadEntrySync(releativePath, file.Name, null, addUri);
 						}
 					}
 				}
