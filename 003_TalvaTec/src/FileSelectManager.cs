@@ -1133,36 +1133,36 @@ namespace TalvaTec
 			m_window.Dispatcher.BeginInvoke(new VoidDelegate(UpdateCommands));
 		}
 
-		delegate void AddEntryDelegate(IEnumerable<string> relativePath, string diName, string diDescription, Uri addUri);
+		delegate void AddEntryDelegate(IEnumerable<string> relativePath, string name, string description, Uri addUri);
 
-		void AddDownloadEntrySync(IEnumerable<string> relativePath, string diName, string diDescription, Uri addUri)
+		void AddDownloadEntrySync(IEnumerable<string> relativePath, string name, string description, Uri addUri)
 		{
-			m_window.Dispatcher.BeginInvoke(new AddEntryDelegate(AddDownloadEntry), new List<string>(relativePath), diName, diDescription, addUri);
+			m_window.Dispatcher.BeginInvoke(new AddEntryDelegate(AddDownloadEntry), new List<string>(relativePath), name, description, addUri);
 		}
 
-		void AddDownloadEntry(IEnumerable<string> relativePath, string diName, string diDescription, Uri addUri)
+		void AddDownloadEntry(IEnumerable<string> relativePath, string name, string description, Uri addUri)
 		{
-			CurrentLibraryEntries.Add(new LibraryEntryDownload(relativePath, addUri, diName, diDescription));
+			CurrentLibraryEntries.Add(new LibraryEntryDownload(relativePath, addUri, name, description));
 		}
 
-		void AddFileEntrySync(IEnumerable<string> relativePath, string diName, string diDescription, Uri addUri)
+		void AddFileEntrySync(IEnumerable<string> relativePath, string name, string description, Uri addUri)
 		{
-			m_window.Dispatcher.BeginInvoke(new AddEntryDelegate(AddFileEntry), new List<string>(relativePath), diName, diDescription, addUri);
+			m_window.Dispatcher.BeginInvoke(new AddEntryDelegate(AddFileEntry), new List<string>(relativePath), name, description, addUri);
 		}
 
-		void AddFileEntry(IEnumerable<string> relativePath, string diName, string diDescription, Uri addUri)
+		void AddFileEntry(IEnumerable<string> relativePath, string name, string description, Uri addUri)
 		{
-			CurrentLibraryEntries.Add(new LibraryEntryFile(relativePath, addUri, diName, diDescription));
+			CurrentLibraryEntries.Add(new LibraryEntryFile(relativePath, addUri, name, description));
 		}
 
-		void AddFolderEntrySync(IEnumerable<string> relativePath, string diName, string diDescription, Uri addUri)
+		void AddFolderEntrySync(IEnumerable<string> relativePath, string name, string description, Uri addUri)
 		{
-			m_window.Dispatcher.BeginInvoke(new AddEntryDelegate(AddFolderEntry), new List<string>(relativePath), diName, diDescription, addUri);
+			m_window.Dispatcher.BeginInvoke(new AddEntryDelegate(AddFolderEntry), new List<string>(relativePath), name, description, addUri);
 		}
 		
-		void AddFolderEntry(IEnumerable<string> relativePath, string diName, string diDescription, Uri addUri)
+		void AddFolderEntry(IEnumerable<string> relativePath, string name, string description, Uri addUri)
 		{
-			CurrentLibraryEntries.Add(new LibraryEntryFolder(relativePath, addUri, diName));
+			CurrentLibraryEntries.Add(new LibraryEntryFolder(relativePath, addUri, name));
 		}
 
 		#endregion
