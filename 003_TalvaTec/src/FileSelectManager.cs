@@ -107,15 +107,15 @@ namespace TalvaTec
 				m_rootCollection.Add(new LibraryEntry(null, new Uri("gdb:\\\\"), "GameBase64"));
 
 				DriveInfo[] allDrives = DriveInfo.GetDrives();
-				foreach (DriveInfo d in allDrives)
+				foreach (DriveInfo drive in allDrives)
 				{
-					if (d.IsReady)
+					if (drive.IsReady)
 					{
 						string name;
 						try
 						{
-							name = string.Format("{0} [{1}]", d.RootDirectory.Name, d.VolumeLabel);
-							m_rootCollection.Add(new LibraryEntry(null, new Uri(d.RootDirectory.Name), name));
+							name = string.Format("{0} [{1}]", drive.RootDirectory.Name, drive.VolumeLabel);
+							m_rootCollection.Add(new LibraryEntry(null, new Uri(drive.RootDirectory.Name), name));
 						}
 						catch (Exception)
 						{
@@ -123,9 +123,9 @@ namespace TalvaTec
 					}
 				}
 
-				foreach (var s in s_ftpServer)
+				foreach (var ftpServer in s_ftpServer)
 				{
-					Uri uri = new Uri(s);
+					Uri uri = new Uri(ftpServer);
 					var name = string.Format("{0} [{1}]", uri.Scheme, uri.Host);
 					m_rootCollection.Add(new LibraryEntry(null, uri, name));
 				}
@@ -425,11 +425,11 @@ namespace TalvaTec
 
 			fullDirPath = components[components.Length - 1];
 			
-			foreach(var lce in CurrentLibraryEntries)
+			foreach(var entry in CurrentLibraryEntries)
 			{
-				if (lce.Name.Equals(fullDirPath, StringComparison.OrdinalIgnoreCase))
+				if (entry.Name.Equals(fullDirPath, StringComparison.OrdinalIgnoreCase))
 				{
-					SelectedEntry = lce;
+					SelectedEntry = entry;
 					break;
 				}
 			}
