@@ -156,17 +156,17 @@ namespace TalvaTec
                 return;
             }
             var unzipFiles = e.Error != null ? new List<string>() : UnzipFiles(m_destFileName);
-            foreach(string f in unzipFiles)
+            foreach(string file in unzipFiles)
             {
                 ROMType romType = ROMType.Unknown;
                 for (int rType = 0; rType < s_romFiles.Length; rType++)
                 {
-                    if (Path.GetFileName(f).Equals(s_romFiles[rType], StringComparison.OrdinalIgnoreCase))
+                    if (Path.GetFileName(file).Equals(s_romFiles[rType], StringComparison.OrdinalIgnoreCase))
                     {
                         romType = (ROMType)rType;
                     }
                 }
-                OnDownloadDone?.Invoke(f, romType, false);
+                OnDownloadDone?.Invoke(file, romType, false);
             }
             DownloadFiles();
         }
