@@ -53,12 +53,12 @@ namespace TalvaTec.Controls
             m_text2 = new Label();
             m_border = new Border();
 
-            RowDefinition rd1 = new RowDefinition();
-            rd1.Height = new GridLength(1, GridUnitType.Star);
-            RowDefinition rd2 = new RowDefinition();
-            rd2.Height = new GridLength(1, GridUnitType.Star);
-            m_gridPanel.RowDefinitions.Add(rd1);
-            m_gridPanel.RowDefinitions.Add(rd2);
+            RowDefinition topRow = new RowDefinition();
+            topRow.Height = new GridLength(1, GridUnitType.Star);
+            RowDefinition bottomRow = new RowDefinition();
+            bottomRow.Height = new GridLength(1, GridUnitType.Star);
+            m_gridPanel.RowDefinitions.Add(topRow);
+            m_gridPanel.RowDefinitions.Add(bottomRow);
 
             m_grid.Background = null;
             m_grid.VerticalAlignment = VerticalAlignment.Stretch;
