@@ -107,11 +107,6 @@ namespace TalvaTec
       CommandReset.OnCanExecute += CanExecuteResetComputer;
       CommandReset.SetIcon("/TalvaTec;component/Resources/Cancel25.png");
 
-      CommandReset = new GUICommand(Properties.Resources.Reset, Properties.Resources.ResetSystem);
-      CommandReset.OnExecute += ExecuteResetComputer;
-      CommandReset.OnCanExecute += CanExecuteResetComputer;
-      CommandReset.SetIcon("/TalvaTec;component/Resources/Cancel25.png");
-
       CommandContinue = new GUICommand(Properties.Resources.Continue, Properties.Resources.ContinueTooltip);
       CommandContinue.OnExecute += ExecuteContinue;
       CommandContinue.OnCanExecute += CanExecuteContinue;
