@@ -1188,23 +1188,23 @@ namespace TalvaTec
             int height = 0;
             int fpsNumerator = 0;
             int fpsDenumerator = 0;
-            bool isFullscreen = false;
-            bool is3D = false;
+            bool stereo = false;
+            bool useable = false;
 
 			m_displayListStereo.Clear ();
 			m_displayListMono.Clear ();
 
-			while (RenderWindow3D.GetDisplayMode(index, out width, out height, out fpsNumerator, out fpsDenumerator, out isFullscreen, out is3D )==true)
+			while (RenderWindow3D.GetDisplayMode(index, out width, out height, out fpsNumerator, out fpsDenumerator, out stereo, out useable )==true)
             {
-                if (is3D)
+                if (useable)
                 {
-                    if (isFullscreen)
+                    if (stereo)
                     {
-                        m_displayListStereo.Add(new DisplayMode(m_displayListStereo.Count, index, width, height, fpsNumerator, fpsDenumerator, isFullscreen));
+                        m_displayListStereo.Add(new DisplayMode(m_displayListStereo.Count, index, width, height, fpsNumerator, fpsDenumerator, stereo));
                     }
                     else
                     {
-                        m_displayListMono.Add(new DisplayMode(m_displayListMono.Count, index, width, height, fpsNumerator, fpsDenumerator, isFullscreen));
+                        m_displayListMono.Add(new DisplayMode(m_displayListMono.Count, index, width, height, fpsNumerator, fpsDenumerator, stereo));
                     }
                 }
                 index++;
