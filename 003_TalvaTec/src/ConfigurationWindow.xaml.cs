@@ -434,18 +434,18 @@ namespace TalvaTec
 			return sb.ToString ();
 		}
 
-		private static void checkRomFile (ref bool error, string romFile, StringBuilder sb, byte[] firstKernalBytes, string fileName, long expectedSize)
+		private static void checkRomFile (ref bool error, string romFile, StringBuilder sb, byte[] firstBytes, string romName, long expectedSize)
 		{
 			if (string.IsNullOrEmpty (romFile)) {
 				error = true;
-				sb.AppendFormat ("The {0} ROM File isn't set", fileName);
+				sb.AppendFormat ("The {0} ROM File isn't set", romName);
 				sb.AppendLine ();
 				return;
 			}
 
 			if (File.Exists (romFile) == false) {
 				error = true;
-				sb.AppendFormat ("The {0} ROM File '{1}' doesn't exits", fileName, romFile);
+				sb.AppendFormat ("The {0} ROM File '{1}' doesn't exits", romName, romFile);
 				sb.AppendLine ();
 				return;
 			}
@@ -453,7 +453,7 @@ namespace TalvaTec
 			FileInfo fi = new FileInfo (romFile);
 			if (fi.Length != expectedSize) {
 				error = true;
-				sb.AppendFormat ("The {0} ROM File '{1}' has an invalid size[{2}]. Size should be {3} Bytes", fileName, romFile, fi.Length, expectedSize);
+				sb.AppendFormat ("The {0} ROM File '{1}' has an invalid size[{2}]. Size should be {3} Bytes", romName, romFile, fi.Length, expectedSize);
 				sb.AppendLine ();
 				return;
 			}
@@ -463,8 +463,8 @@ namespace TalvaTec
 			using (FileStream fs = File.OpenRead(romFile)) {
 				if (fs.Read (testBytes, 0, 8) == 8) {
 					for (int f = 0; f < 8; f++) {
-						if (testBytes [f] != firstKernalBytes [f]) {
-							sb.AppendFormat ("The {0} ROM File '{1}' doesn't seems to have valid content", fileName, romFile);
+						if (testBytes [f] != firstBytes [f]) {
+							sb.AppendFormat ("The {0} ROM File '{1}' doesn't seems to have valid content", romName, romFile);
 							sb.AppendLine ();
 							break;
 						}
