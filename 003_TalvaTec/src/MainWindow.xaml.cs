@@ -2054,11 +2054,11 @@ namespace TalvaTec
         Directory.CreateDirectory(m_documentPath);
       }
 
-      string m_appDataPath = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "YACE");
+      string appDataPath = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "YACE");
 
-      if (!Directory.Exists(m_appDataPath))
+      if (!Directory.Exists(appDataPath))
       {
-        Directory.CreateDirectory(m_appDataPath);
+        Directory.CreateDirectory(appDataPath);
       }
 
       if (m_documentPath.Last() != '\\') m_documentPath = m_documentPath + '\\';
@@ -2066,7 +2066,7 @@ namespace TalvaTec
       try { File.WriteAllText(m_documentPath + "Default.cs", s_scriptEmpty); }
       catch (Exception) { }
 
-      m_config = new YACERuntime.Configuration(Path.Combine(m_appDataPath, "Config.ini"));
+      m_config = new YACERuntime.Configuration(Path.Combine(appDataPath, "Config.ini"));
 
       m_configServer = m_config.getContext("Server");
 
@@ -2139,10 +2139,10 @@ namespace TalvaTec
       string rom_kernal = m_configRom.readString("Kernal");
       string rom_basic = m_configRom.readString("Basic");
       string rom_char = m_configRom.readString("Char");
-      string rom_drive15418_C000 = m_configRom.readString("1541.C000");
-      string rom_drive15419_E000 = m_configRom.readString("1541.E000");
+      string rom_drive1541_C000 = m_configRom.readString("1541.C000");
+      string rom_drive1541_E000 = m_configRom.readString("1541.E000");
 
-      if (!File.Exists(rom_kernal) || !File.Exists(rom_basic) || !File.Exists(rom_char) || !File.Exists(rom_drive15418_C000) || !File.Exists(rom_drive15419_E000))
+      if (!File.Exists(rom_kernal) || !File.Exists(rom_basic) || !File.Exists(rom_char) || !File.Exists(rom_drive1541_C000) || !File.Exists(rom_drive1541_E000))
       {
         MessageBox.Show(this, Properties.Resources.SetupROMs, Properties.Resources.SetupROMsTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
         CommandConfigurations.Execute(null);
@@ -2166,8 +2166,8 @@ namespace TalvaTec
 
       m_clock = new Clock();
       m_computer = new Computer(m_clock, rom_kernal, rom_basic, rom_char);
-      m_discDrive8 = new DiscDrive(m_clock, m_computer, 8, rom_drive15418_C000, rom_drive15419_E000);
-      m_discDrive9 = new DiscDrive(m_clock, m_computer, 9, rom_drive15418_C000, rom_drive15419_E000);
+      m_discDrive8 = new DiscDrive(m_clock, m_computer, 8, rom_drive1541_C000, rom_drive1541_E000);
+      m_discDrive9 = new DiscDrive(m_clock, m_computer, 9, rom_drive1541_C000, rom_drive1541_E000);
       m_fileLibrary = new FileLibraryWrapper(m_computer, m_discDrive8, m_discDrive9, this.DiskImagePath);
 
       m_disc8 = new Disc(m_clock);
@@ -2186,11 +2186,11 @@ namespace TalvaTec
       SelectedSystemControl = Systems[0];
       SelectedSystemProtocol = Systems[0];
 
-      bool? value = m_configLog.readBool("DisassembleOnBreak");
+      bool? disassembleOnBreak = m_configLog.readBool("DisassembleOnBreak");
 
-      if (value != null)
+      if (disassembleOnBreak != null)
       {
-        DisassembleOnBreak = (bool)value;
+        DisassembleOnBreak = (bool)disassembleOnBreak;
       }
 
       int? reuSize = m_config.readInt("LastREU");
