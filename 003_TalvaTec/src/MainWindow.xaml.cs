@@ -2419,25 +2419,25 @@ namespace TalvaTec
 
       int i = 1;
       
-      foreach (KeyValuePair<Guid, string> list in directInputs)
+      foreach (KeyValuePair<Guid, string> directInput in directInputs)
       {
         YACERuntime.DirectInput device = new YACERuntime.DirectInput();
 
-        if (device.Open(list.Key, list.Value))
+        if (device.Open(directInput.Key, directInput.Value))
         {
           device.SetJoystickPort(i++);
 
           m_directInputList.Add(device);
 
-          comboBoxJoystick1.Items.Add(list.Value);
-          comboBoxJoystick2.Items.Add(list.Value);
+          comboBoxJoystick1.Items.Add(directInput.Value);
+          comboBoxJoystick2.Items.Add(directInput.Value);
         }
         else
         {
           m_directInputList.Add(device);
 
-          comboBoxJoystick1.Items.Add(String.Format("{0} - Offline", list.Value));
-          comboBoxJoystick2.Items.Add(String.Format("{0} - Offline", list.Value));
+          comboBoxJoystick1.Items.Add(String.Format("{0} - Offline", directInput.Value));
+          comboBoxJoystick2.Items.Add(String.Format("{0} - Offline", directInput.Value));
         }
       }
 
@@ -2521,11 +2521,11 @@ namespace TalvaTec
         ViewToolbarRunControl = (bool)viewToolbarRunControl;
       }
 
-      bool? viewToolbarMini = m_config.readBool("ViewToolbarQuickCommands");
+      bool? viewToolbarQuickCommands = m_config.readBool("ViewToolbarQuickCommands");
 
-      if (viewToolbarMini != null)
+      if (viewToolbarQuickCommands != null)
       {
-        ViewToolbarQuickCommands = (bool)viewToolbarMini;
+        ViewToolbarQuickCommands = (bool)viewToolbarQuickCommands;
       }
 
       bool? viewToolbarScript = m_config.readBool("ViewToolbarScript");
