@@ -3710,19 +3710,19 @@ namespace TalvaTec
           }
 
           string text = string.Format(format, data);
-          string text2 = null;
+          string secondLine = null;
 
           if (text.Length > 40)
           {
-            text2 = text.Substring(40);
+            secondLine = text.Substring(40);
             text = text.Substring(0, 40);
           }
 
           m_computer.addOverlay(2, 127, 220, 1, m_computer.stringToRomChar(text));
 
-          if (text2 != null)
+          if (secondLine != null)
           {
-            m_computer.addOverlay(3, 127, 228, 1, m_computer.stringToRomChar(text2));
+            m_computer.addOverlay(3, 127, 228, 1, m_computer.stringToRomChar(secondLine));
           }
 
           Task.Delay(TimeSpan.FromSeconds(5.0)).ContinueWith(t2 =>
