@@ -12,13 +12,13 @@ namespace TalvaTec
         {
             Command = command;
             //Set binding
-            System.Windows.Data.Binding binding = new System.Windows.Data.Binding();
-            binding.Source = command.Name;
-            SetBinding(HeaderProperty, binding);
+            System.Windows.Data.Binding headerBinding = new System.Windows.Data.Binding();
+            headerBinding.Source = command.Name;
+            SetBinding(HeaderProperty, headerBinding);
 
-            System.Windows.Data.Binding binding2 = new System.Windows.Data.Binding("Description");
-            binding2.Source = command;
-            SetBinding(ToolTipProperty, binding2);
+            System.Windows.Data.Binding toolTipBinding = new System.Windows.Data.Binding("Description");
+            toolTipBinding.Source = command;
+            SetBinding(ToolTipProperty, toolTipBinding);
 
             //Set Icon
             Icon = command.Icon;
