@@ -733,10 +733,10 @@ namespace TalvaTec
 		{
 			get
 			{
-				int? active = m_configMidi.readInt("ChannelConfig");
-				if (!active.HasValue)
+				int? channel = m_configMidi.readInt("ChannelConfig");
+				if (!channel.HasValue)
 					return 0;
-				return active.Value + 1;
+				return channel.Value + 1;
 			}
 			set
 			{
@@ -748,10 +748,10 @@ namespace TalvaTec
 		{
 			get
 			{
-				int? active = m_configMidi.readInt("ChannelOsc1Play");
-				if (!active.HasValue)
+				int? channel = m_configMidi.readInt("ChannelOsc1Play");
+				if (!channel.HasValue)
 					return 0;
-				return active.Value + 1;
+				return channel.Value + 1;
 			}
 			set
 			{
@@ -763,10 +763,10 @@ namespace TalvaTec
 		{
 			get
 			{
-				int? active = m_configMidi.readInt("ChannelOsc2Play");
-				if (!active.HasValue)
+				int? channel = m_configMidi.readInt("ChannelOsc2Play");
+				if (!channel.HasValue)
 					return 0;
-				return active.Value + 1;
+				return channel.Value + 1;
 			}
 			set
 			{
@@ -778,10 +778,10 @@ namespace TalvaTec
 		{
 			get
 			{
-				int? active = m_configMidi.readInt("ChannelOsc3Play");
-				if (!active.HasValue)
+				int? channel = m_configMidi.readInt("ChannelOsc3Play");
+				if (!channel.HasValue)
 					return 0;
-				return active.Value + 1;
+				return channel.Value + 1;
 			}
 			set
 			{
@@ -793,10 +793,10 @@ namespace TalvaTec
 		{
 			get
 			{
-				int? active = m_configMidi.readInt("ChannelOsc1Control");
-				if (!active.HasValue)
+				int? channel = m_configMidi.readInt("ChannelOsc1Control");
+				if (!channel.HasValue)
 					return 0;
-				return active.Value + 1;
+				return channel.Value + 1;
 			}
 			set
 			{
@@ -808,10 +808,10 @@ namespace TalvaTec
 		{
 			get
 			{
-				int? active = m_configMidi.readInt("ChannelOsc2Control");
-				if (!active.HasValue)
+				int? channel = m_configMidi.readInt("ChannelOsc2Control");
+				if (!channel.HasValue)
 					return 0;
-				return active.Value + 1;
+				return channel.Value + 1;
 			}
 			set
 			{
@@ -823,10 +823,10 @@ namespace TalvaTec
 		{
 			get
 			{
-				int? active = m_configMidi.readInt("ChannelOsc3Control");
-				if (!active.HasValue)
+				int? channel = m_configMidi.readInt("ChannelOsc3Control");
+				if (!channel.HasValue)
 					return 0;
-				return active.Value + 1;
+				return channel.Value + 1;
 			}
 			set
 			{
@@ -838,10 +838,10 @@ namespace TalvaTec
 		{
 			get
 			{
-				int? active = m_configMidi.readInt("Osc1Transpose");
-				if (!active.HasValue)
+				int? transpose = m_configMidi.readInt("Osc1Transpose");
+				if (!transpose.HasValue)
 					return 12;
-				return active.Value + 12;
+				return transpose.Value + 12;
 			}
 			set
 			{
@@ -852,10 +852,10 @@ namespace TalvaTec
 		{
 			get
 			{
-				int? active = m_configMidi.readInt("Osc2Transpose");
-				if (!active.HasValue)
+				int? transpose = m_configMidi.readInt("Osc2Transpose");
+				if (!transpose.HasValue)
 					return 12;
-				return active.Value + 12;
+				return transpose.Value + 12;
 			}
 			set
 			{
@@ -867,10 +867,10 @@ namespace TalvaTec
 		{
 			get
 			{
-				int? active = m_configMidi.readInt("Osc3Transpose");
-				if (!active.HasValue)
+				int? transpose = m_configMidi.readInt("Osc3Transpose");
+				if (!transpose.HasValue)
 					return 12;
-				return active.Value + 12;
+				return transpose.Value + 12;
 			}
 			set
 			{
@@ -882,10 +882,10 @@ namespace TalvaTec
 		{
 			get
 			{
-				int? active = m_configMidi.readInt("MidiCartRegControl");
-				if (!active.HasValue)
+				int? register = m_configMidi.readInt("MidiCartRegControl");
+				if (!register.HasValue)
 					return 0;
-				return active.Value;
+				return register.Value;
 			}
 			set
 			{
@@ -898,10 +898,10 @@ namespace TalvaTec
 		{
 			get
 			{
-				int? active = m_configMidi.readInt("MidiCartRegStatus");
-				if (!active.HasValue)
+				int? register = m_configMidi.readInt("MidiCartRegStatus");
+				if (!register.HasValue)
 					return 0;
-				return active.Value;
+				return register.Value;
 			}
 			set
 			{
@@ -914,10 +914,10 @@ namespace TalvaTec
 		{
 			get
 			{
-				int? active = m_configMidi.readInt("MidiCartRegTx");
-				if (!active.HasValue)
+				int? register = m_configMidi.readInt("MidiCartRegTx");
+				if (!register.HasValue)
 					return 0;
-				return active.Value;
+				return register.Value;
 			}
 			set
 			{
@@ -930,10 +930,10 @@ namespace TalvaTec
 		{
 			get
 			{
-				int? active = m_configMidi.readInt("MidiCartRegRx");
-				if (!active.HasValue)
+				int? register = m_configMidi.readInt("MidiCartRegRx");
+				if (!register.HasValue)
 					return 0;
-				return active.Value;
+				return register.Value;
 			}
 			set
 			{
@@ -946,10 +946,10 @@ namespace TalvaTec
 		{
 			get
 			{
-				int? active = m_configMidi.readInt("MidiCartFreq");
-				if (!active.HasValue)
+				int? frequency = m_configMidi.readInt("MidiCartFreq");
+				if (!frequency.HasValue)
 					return 0;
-				return active.Value;
+				return frequency.Value;
 			}
 			set
 			{
@@ -962,10 +962,10 @@ namespace TalvaTec
 		{
 			get
 			{
-				int? active = m_configMidi.readInt("MidiCartIRQ");
-				if (!active.HasValue)
+				int? irq = m_configMidi.readInt("MidiCartIRQ");
+				if (!irq.HasValue)
 					return 0;
-				return active.Value;
+				return irq.Value;
 			}
 			set
 			{
