@@ -4692,15 +4692,15 @@ namespace TalvaTec
 
       if (!string.IsNullOrWhiteSpace(driveParameter as String))
       {
-        int result = 0;
+        int driveNumber = 0;
 
-        if (int.TryParse(driveParameter.ToString(), out result))
+        if (int.TryParse(driveParameter.ToString(), out driveNumber))
         {
-          if (result == 8)
+          if (driveNumber == 8)
           {
             drive = m_discDrive8;
           }
-          else if (result == 9)
+          else if (driveNumber == 9)
           {
             drive = m_discDrive9;
           }
