@@ -1129,15 +1129,15 @@ namespace TalvaTec
             get { return m_displayListStereo; }
         }
 
-        private int m_fullscreenGraphicsModeConfig;
+        private int m_selectedFullscreenGraphicsModeIndex;
         public int SelectedFullscreenGraphicsModeIndex
         {
-            get { return m_fullscreenGraphicsModeConfig; }
+            get { return m_selectedFullscreenGraphicsModeIndex; }
             set
             {
-                m_fullscreenGraphicsModeConfig = value;
+                m_selectedFullscreenGraphicsModeIndex = value;
                 IEnumerable<DisplayMode> items =
-                    (from mode in GraphicsModesMono where (mode.ListIndex == m_fullscreenGraphicsModeConfig) select mode);
+                    (from mode in GraphicsModesMono where (mode.ListIndex == m_selectedFullscreenGraphicsModeIndex) select mode);
                 if (items != null)
                 {
                     DisplayMode mode = items.FirstOrDefault();
@@ -1154,16 +1154,16 @@ namespace TalvaTec
             }
         }
 
-        private int m_stereoGraphicsModeConfig;
+        private int m_selectedStereoGraphicsModeIndex;
 
         public int SelectedStereoGraphicsModeIndex
         {
-            get { return m_stereoGraphicsModeConfig; }
+            get { return m_selectedStereoGraphicsModeIndex; }
             set
             {
-				m_stereoGraphicsModeConfig = value;
+				m_selectedStereoGraphicsModeIndex = value;
 				IEnumerable<DisplayMode> items =
-					(from mode in GraphicsModesStereo where (mode.ListIndex == m_stereoGraphicsModeConfig) select mode);
+					(from mode in GraphicsModesStereo where (mode.ListIndex == m_selectedStereoGraphicsModeIndex) select mode);
 				if (items != null)
 				{
 					DisplayMode mode = items.FirstOrDefault();
