@@ -1365,9 +1365,6 @@ namespace TalvaTec
 
       if (dialog.ShowDialog(this) != true) return;
 
-      string path = System.IO.Path.GetDirectoryName(dialog.FileName);
-      string filename = System.IO.Path.GetFileNameWithoutExtension(dialog.FileName);
-
       startCapture(dialog.FileName, 3600);
 
       FocusRenderWindow();
