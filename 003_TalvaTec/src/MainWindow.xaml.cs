@@ -4433,12 +4433,12 @@ namespace TalvaTec
       }
     }
 
-    private void Button_Click(object sender, RoutedEventArgs e)
+    private void buttonDemo_Click(object sender, RoutedEventArgs e)
     {
       m_directSound.demoSound();
     }
 
-    private void Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+    private void sliderDemo_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
     {
       m_directSound.demoValue((int)e.NewValue);
     }
