@@ -571,29 +571,29 @@ namespace TalvaTec
       }
       else if (e.Property == SelectedMidiReceiveIndexProperty)
       {
-        int i = (int)e.NewValue;
+        int deviceIndex = (int)e.NewValue;
 
-        if (i == 0)  // None
+        if (deviceIndex == 0)  // None
         {
           m_midiWrapper.stopReceive();
 
           m_configMidi.writeString("ReceiveDevice", "");
         }
-        else if (i > 0)
+        else if (deviceIndex > 0)
         {
 
-          uint result = m_midiWrapper.startReceive((uint)(i - 1));
+          uint result = m_midiWrapper.startReceive((uint)(deviceIndex - 1));
 
           if (result != 0)
           {
-            MessageBox.Show(this, string.Format(Properties.Resources.ErrorOpenMidiPort, i < m_midiInDevices.Count ? m_midiInDevices[i] : "Unknown", result), "MIDI Open Receive Port", MessageBoxButton.OK, MessageBoxImage.Hand);
+            MessageBox.Show(this, string.Format(Properties.Resources.ErrorOpenMidiPort, deviceIndex < m_midiInDevices.Count ? m_midiInDevices[deviceIndex] : "Unknown", result), "MIDI Open Receive Port", MessageBoxButton.OK, MessageBoxImage.Hand);
 
             this.SelectedMidiReceiveIndex = 0;
           }
           else
           {
-            if (i < m_midiInDevices.Count)
-              m_configMidi.writeString("ReceiveDevice", m_midiInDevices[i]);
+            if (deviceIndex < m_midiInDevices.Count)
+              m_configMidi.writeString("ReceiveDevice", m_midiInDevices[deviceIndex]);
           }
         }
 
@@ -601,28 +601,28 @@ namespace TalvaTec
       }
       else if (e.Property == SelectedMidiSendIndexProperty)
       {
-        int i = (int)e.NewValue;
+        int deviceIndex = (int)e.NewValue;
 
-        if (i == 0)  // None
+        if (deviceIndex == 0)  // None
         {
           m_midiWrapper.stopSend();
 
           m_configMidi.writeString("SendDevice", "");
         }
-        else if (i > 0)
+        else if (deviceIndex > 0)
         {
-          uint result = m_midiWrapper.startSend((uint)(i - 1));
+          uint result = m_midiWrapper.startSend((uint)(deviceIndex - 1));
 
           if (result != 0)
           {
-            MessageBox.Show(this, string.Format(Properties.Resources.ErrorOpenMidiPort, i < m_midiOutDevices.Count ? m_midiOutDevices[i] : "Unknown", result), "MIDI Open Receive Port", MessageBoxButton.OK, MessageBoxImage.Hand);
+            MessageBox.Show(this, string.Format(Properties.Resources.ErrorOpenMidiPort, deviceIndex < m_midiOutDevices.Count ? m_midiOutDevices[deviceIndex] : "Unknown", result), "MIDI Open Receive Port", MessageBoxButton.OK, MessageBoxImage.Hand);
 
             this.SelectedMidiSendIndex = 0;
           }
           else
           {
-            if (i < m_midiOutDevices.Count)
-              m_configMidi.writeString("SendDevice", m_midiOutDevices[i]);
+            if (deviceIndex < m_midiOutDevices.Count)
+              m_configMidi.writeString("SendDevice", m_midiOutDevices[deviceIndex]);
           }
         }
 
