@@ -2838,44 +2838,44 @@ namespace TalvaTec
 
       for (int i = 0; i < parameters.Length; i++)
       {
-        string s = parameters[i];
+        string parameter = parameters[i];
 
-        if (string.IsNullOrEmpty(s)) continue;
+        if (string.IsNullOrEmpty(parameter)) continue;
 
-        if (s.Equals("-f", StringComparison.OrdinalIgnoreCase))
+        if (parameter.Equals("-f", StringComparison.OrdinalIgnoreCase))
         {
           if ((i + 1) < parameters.Length)
           {
             fileName = parameters[++i];
           }
         }
-        else if (s.Equals("-i", StringComparison.OrdinalIgnoreCase))
+        else if (parameter.Equals("-i", StringComparison.OrdinalIgnoreCase))
         {
           insert = true;
         }
-        else if (s.Equals("-8", StringComparison.OrdinalIgnoreCase))
+        else if (parameter.Equals("-8", StringComparison.OrdinalIgnoreCase))
         {
           drive8 = true;
         }
-        else if (s.Equals("-9", StringComparison.OrdinalIgnoreCase))
+        else if (parameter.Equals("-9", StringComparison.OrdinalIgnoreCase))
         {
           drive9 = true;
         }
-        else if (s.Equals("-s", StringComparison.OrdinalIgnoreCase))
+        else if (parameter.Equals("-s", StringComparison.OrdinalIgnoreCase))
         {
           if ((i + 1) < parameters.Length)
           {
             passcode = parameters[++i];
           }
         }
-        else if (s.Equals("-p", StringComparison.OrdinalIgnoreCase))
+        else if (parameter.Equals("-p", StringComparison.OrdinalIgnoreCase))
         {
           if ((i + 1) < parameters.Length)
           {
             int.TryParse(parameters[++i], out port);
           }
         }
-        else if (s.Equals("-sp", StringComparison.OrdinalIgnoreCase))
+        else if (parameter.Equals("-sp", StringComparison.OrdinalIgnoreCase))
         {
           if ((i + 1) < parameters.Length)
           {
