@@ -11,10 +11,10 @@ internal partial class Module1
     {
         if (Statics.callbacks.ContainsKey(new IntPtr((long)hComputer)))
         {
-            ICallback val = (ICallback)Statics.callbacks[new IntPtr((long)hComputer)];
-            if (val != null)
+            ICallback callback = (ICallback)Statics.callbacks[new IntPtr((long)hComputer)];
+            if (callback != null)
             {
-                val.frameStart(new IntPtr((long)hComputer), new IntPtr((long)hContext));
+                callback.frameStart(new IntPtr((long)hComputer), new IntPtr((long)hContext));
             }
         }
     }
@@ -23,10 +23,10 @@ internal partial class Module1
     {
         if (Statics.callbacks.ContainsKey(new IntPtr((long)hSystem)))
         {
-            ICallback val = (ICallback)Statics.callbacks[new IntPtr((long)hSystem)];
-            if (val != null)
+            ICallback callback = (ICallback)Statics.callbacks[new IntPtr((long)hSystem)];
+            if (callback != null)
             {
-                val.debug(new IntPtr((long)hSystem), (ICallback.DebugState)debuggerState, address, rasterline, rasterCycle, new string(pReason), new string(pMessage));
+                callback.debug(new IntPtr((long)hSystem), (ICallback.DebugState)debuggerState, address, rasterline, rasterCycle, new string(pReason), new string(pMessage));
             }
         }
     }
@@ -35,10 +35,10 @@ internal partial class Module1
     {
         if (Statics.callbacks.ContainsKey(new IntPtr((long)hSystem)))
         {
-            ICallback val = (ICallback)Statics.callbacks[new IntPtr((long)hSystem)];
-            if (val != null)
+            ICallback callback = (ICallback)Statics.callbacks[new IntPtr((long)hSystem)];
+            if (callback != null)
             {
-                val.info(new IntPtr((long)hSystem), key, new IntPtr(pValue));
+                callback.info(new IntPtr((long)hSystem), key, new IntPtr(pValue));
             }
         }
     }
@@ -47,10 +47,10 @@ internal partial class Module1
     {
         if (Statics.callbacks.ContainsKey(new IntPtr((long)hSystem)))
         {
-            ICallback val = (ICallback)Statics.callbacks[new IntPtr((long)hSystem)];
-            if (val != null)
+            ICallback callback = (ICallback)Statics.callbacks[new IntPtr((long)hSystem)];
+            if (callback != null)
             {
-                val.trace(new IntPtr((long)hSystem), level, new string(pSystemName), new string(pModuleName), (int)cycle, opCodePointer, new string(pMessage));
+                callback.trace(new IntPtr((long)hSystem), level, new string(pSystemName), new string(pModuleName), (int)cycle, opCodePointer, new string(pMessage));
             }
         }
     }
