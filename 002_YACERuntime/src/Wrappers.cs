@@ -29,8 +29,7 @@ namespace YACERuntime
   }
   public unsafe int audioGetVolume()
   {
-   int num = YACERuntime.NativeMethods.audioGetVolume((void*)m_computerHandle);
-   return num;
+   return YACERuntime.NativeMethods.audioGetVolume((void*)m_computerHandle);
   }
   public unsafe void audioStart(int oscIndex)
   {
@@ -54,8 +53,7 @@ namespace YACERuntime
   }
   public unsafe int audioGetFrequenceIndex(int oscIndex)
   {
-   int num = YACERuntime.NativeMethods.audioGetFrequenceIndex((void*)m_computerHandle, oscIndex);
-   return num;
+   return YACERuntime.NativeMethods.audioGetFrequenceIndex((void*)m_computerHandle, oscIndex);
   }
   public unsafe void audioSetADSR(int oscIndex, int attackTimeIndex, int decayTimeIndex, int sustainLevel, int releaseTimeIndex)
   {
@@ -67,8 +65,7 @@ namespace YACERuntime
   }
   public unsafe int audioGetCutoffFrequenceIndex()
   {
-   int num = YACERuntime.NativeMethods.audioGetCutoffFrequenceIndex((void*)m_computerHandle);
-   return num;
+   return YACERuntime.NativeMethods.audioGetCutoffFrequenceIndex((void*)m_computerHandle);
   }
   public unsafe void audioSetResonance(int resonance)
   {
@@ -76,8 +73,7 @@ namespace YACERuntime
   }
   public unsafe YACERuntime.enumSidFilterType audioGetFilterType()
   {
-   YACERuntime.enumSidFilterType enumSidFilterType = YACERuntime.NativeMethods.audioGetFilterType((void*)m_computerHandle);
-   return enumSidFilterType;
+   return YACERuntime.NativeMethods.audioGetFilterType((void*)m_computerHandle);
   }
   public unsafe void audioSetFilterState(YACERuntime.enumSidFilterOsc filterEnableMask)
   {
@@ -85,8 +81,7 @@ namespace YACERuntime
   }
   public unsafe YACERuntime.enumSidFilterOsc audioGetFilterState()
   {
-   YACERuntime.enumSidFilterOsc enumSidFilterOsc = YACERuntime.NativeMethods.audioGetFilterState((void*)m_computerHandle);
-   return enumSidFilterOsc;
+   return YACERuntime.NativeMethods.audioGetFilterState((void*)m_computerHandle);
   }
   public unsafe void audioSetRing(int oscIndex, int ringEnable)
   {
@@ -98,33 +93,27 @@ namespace YACERuntime
   }
   public int audioGetAttackTime(int v)
   {
-   int num = YACERuntime.NativeMethods.audioGetAttackTime(v);
-   return num;
+   return YACERuntime.NativeMethods.audioGetAttackTime(v);
   }
   public int audioGetDecayTime(int v)
   {
-   int num = YACERuntime.NativeMethods.audioGetDecayTime(v);
-   return num;
+   return YACERuntime.NativeMethods.audioGetDecayTime(v);
   }
   public int audioGetReleaseTime(int v)
   {
-   int num = YACERuntime.NativeMethods.audioGetReleaseTime(v);
-   return num;
+   return YACERuntime.NativeMethods.audioGetReleaseTime(v);
   }
   public int audioDataToFrequence(int data)
   {
-   int num = YACERuntime.NativeMethods.audioDataToFrequence(data);
-   return num;
+   return YACERuntime.NativeMethods.audioDataToFrequence(data);
   }
   public int audioDataToCutoffFrequence(int data)
   {
-   int num = YACERuntime.NativeMethods.audioDataToCutoffFrequence(data);
-   return num;
+   return YACERuntime.NativeMethods.audioDataToCutoffFrequence(data);
   }
   public float audioDataToPulseWidth(int data)
   {
-   float num = YACERuntime.NativeMethods.audioDataToPulseWidth(data);
-   return num;
+   return YACERuntime.NativeMethods.audioDataToPulseWidth(data);
   }
   public unsafe short[] getOscilatorBuffer()
   {
@@ -266,8 +255,7 @@ namespace YACERuntime
   }
   public unsafe nint getCharBitmap(int charIndex)
   {
-   nint value = (nint)YACERuntime.NativeMethods.getCharBitmap((ulong)m_systemHandle, charIndex);
-   return value;
+   return (nint)YACERuntime.NativeMethods.getCharBitmap((ulong)m_systemHandle, charIndex);
   }
   public void enableScreenTrace([MarshalAs(UnmanagedType.U1)] bool enable)
   {
@@ -313,8 +301,7 @@ namespace YACERuntime
   }
   public uint ascciToRomChar(sbyte ascii)
   {
-   uint value = YACERuntime.NativeMethods.ascciToRomChar(ascii);
-   return value;
+   return YACERuntime.NativeMethods.ascciToRomChar(ascii);
   }
   public uint[] stringToRomChar(string str)
   {
