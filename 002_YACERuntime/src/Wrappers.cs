@@ -7,9 +7,7 @@ namespace YACERuntime
   nint m_computerHandle;
   public AudioSID(YACERuntime.Computer computer)
   {
-   nint handle;
-   handle = computer.getSystemHandle();
-   m_computerHandle = handle;
+   m_computerHandle = computer.getSystemHandle();
   }
   public unsafe void audioSetFilterType(YACERuntime.enumSidFilterType filterTypeMask)
   {
@@ -199,8 +197,7 @@ namespace YACERuntime
    }
    if (sizeKB > 0)
    {
-    nint value = new IntPtr(YACERuntime.NativeMethods.createREU1750((ulong)m_systemHandle, sizeKB));
-    m_reuHandle = value;
+    m_reuHandle = new IntPtr(YACERuntime.NativeMethods.createREU1750((ulong)m_systemHandle, sizeKB));
     YACERuntime.NativeMethods.insertPortDevice((ulong)m_systemHandle, 2, (ulong)m_reuHandle);
    }
   }
@@ -217,8 +214,7 @@ namespace YACERuntime
    {
     if (m_6850Handle == 0)
     {
-     nint value = new IntPtr(YACERuntime.NativeMethods.createMIDI6850((ulong)m_systemHandle, 56832, controlRegister, statusRegister, receiveRegister, transmitRegister, frequ, irq));
-     m_6850Handle = value;
+     m_6850Handle = new IntPtr(YACERuntime.NativeMethods.createMIDI6850((ulong)m_systemHandle, 56832, controlRegister, statusRegister, receiveRegister, transmitRegister, frequ, irq));
      YACERuntime.NativeMethods.insertPortDevice((ulong)m_systemHandle, 1, (ulong)m_6850Handle);
     }
     else
@@ -678,16 +674,11 @@ namespace YACERuntime
   nint m_discDriveHandle2;
   public RemoteServer(YACERuntime.Computer system, YACERuntime.Clock clock, YACERuntime.DiscDrive discDrive1, YACERuntime.DiscDrive discDrive2)
   {
-   nint handle;
-   handle = system.getSystemHandle();
-   m_computerHandle = handle;
-   handle = clock.getSystemHandle();
-   m_clockHandle = handle;
+   m_computerHandle = system.getSystemHandle();
+   m_clockHandle = clock.getSystemHandle();
    m_serverHandle = 0;
-   handle = discDrive1.getSystemHandle();
-   m_discDriveHandle1 = handle;
-   handle = discDrive2.getSystemHandle();
-   m_discDriveHandle2 = handle;
+   m_discDriveHandle1 = discDrive1.getSystemHandle();
+   m_discDriveHandle2 = discDrive2.getSystemHandle();
   }
   protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
   {
