@@ -27,7 +27,7 @@ namespace YACERuntime
         }
         private void destroy()
         {
-            Module1.deleteSystemClock((ulong)((System.IntPtr)m_clockHandle).ToInt64());
+            Module1.deleteSystemClock((ulong)m_clockHandle.ToInt64());
             m_clockHandle = System.IntPtr.Zero;
         }
 
@@ -39,22 +39,22 @@ namespace YACERuntime
 
         public void startSystemClock()
         {
-            Module1.startSystemClock((ulong)((System.IntPtr)m_clockHandle).ToInt64());
+            Module1.startSystemClock((ulong)m_clockHandle.ToInt64());
         }
 
         public void stopSystemClock()
         {
-            Module1.stopSystemClock((ulong)((System.IntPtr)m_clockHandle).ToInt64());
+            Module1.stopSystemClock((ulong)m_clockHandle.ToInt64());
         }
 
         public void addSystem(EmulationSystem system)
         {
-            Module1.addSystemClock((ulong)((System.IntPtr)m_clockHandle).ToInt64(), (ulong)system.getSystemHandle().ToInt64());
+            Module1.addSystemClock((ulong)m_clockHandle.ToInt64(), (ulong)system.getSystemHandle().ToInt64());
         }
 
         public void remSystem(EmulationSystem system)
         {
-            Module1.remSystemClock((ulong)((System.IntPtr)m_clockHandle).ToInt64(), (ulong)system.getSystemHandle().ToInt64());
+            Module1.remSystemClock((ulong)m_clockHandle.ToInt64(), (ulong)system.getSystemHandle().ToInt64());
         }
 
         public void setSpeed(float speed)
@@ -77,12 +77,12 @@ namespace YACERuntime
 
         public uint getCurrentCycle()
         {
-            return Module1.getCurrentCycle((ulong)((System.IntPtr)m_clockHandle).ToInt64());
+            return Module1.getCurrentCycle((ulong)m_clockHandle.ToInt64());
         }
 
         public void setBreakCycle(uint cycle)
         {
-            Module1.setBreakCycle((ulong)((System.IntPtr)m_clockHandle).ToInt64(), cycle);
+            Module1.setBreakCycle((ulong)m_clockHandle.ToInt64(), cycle);
         }
     }
 } // namespace YACERuntime
