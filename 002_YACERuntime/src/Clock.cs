@@ -19,9 +19,9 @@ namespace YACERuntime
            return m_clockHandle;
         }
 
-        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]bool A_0)
+        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]bool disposing)
         {
-            if (A_0) {
+            if (disposing) {
                 destroy();
             }
         }

@@ -76,9 +76,9 @@ public class Configuration : IDisposable
         Module1.writeConfiguration(m_hConfiguration);
     }
 
-    protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]bool A_0)
+    protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]bool disposing)
     {
-        if (A_0) {
+        if (disposing) {
             destroy();
         }
     }
