@@ -624,32 +624,32 @@ namespace YACERuntime
    }
   }
   public event EventHandler OnClear;
-  protected void raise_OnClear(object p0, EventArgs p1)
+  protected void raise_OnClear(object sender, EventArgs e)
   {
-   EventHandler OnClear = this.OnClear;
-   if (OnClear != null)
-    OnClear(p0, p1);
+   EventHandler handler = this.OnClear;
+   if (handler != null)
+    handler(sender, e);
   }
   public event EventHandler OnStart;
-  protected void raise_OnStart(object p0, EventArgs p1)
+  protected void raise_OnStart(object sender, EventArgs e)
   {
-   EventHandler OnStart = this.OnStart;
-   if (OnStart != null)
-    OnStart(p0, p1);
+   EventHandler handler = this.OnStart;
+   if (handler != null)
+    handler(sender, e);
   }
   public event EventHandler OnDone;
-  protected void raise_OnDone(object p0, EventArgs p1)
+  protected void raise_OnDone(object sender, EventArgs e)
   {
-   EventHandler OnDone = this.OnDone;
-   if (OnDone != null)
-    OnDone(p0, p1);
+   EventHandler handler = this.OnDone;
+   if (handler != null)
+    handler(sender, e);
   }
   public event DisassemblyEventHandler OnEntry;
-  protected void raise_OnEntry(object p0, int p1, YACERuntime.MOS6502Disassembly p2)
+  protected void raise_OnEntry(object sender, int line, YACERuntime.MOS6502Disassembly disassembly)
   {
-   DisassemblyEventHandler OnEntry = this.OnEntry;
-   if (OnEntry != null)
-    OnEntry(p0, p1, p2);
+   DisassemblyEventHandler handler = this.OnEntry;
+   if (handler != null)
+    handler(sender, line, disassembly);
   }
   protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
   {
