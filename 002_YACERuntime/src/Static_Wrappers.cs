@@ -1,109 +1,109 @@
 internal unsafe partial class Module1
 {
-    internal static void ghi(std.ia* s)
+    internal static void DeleteHeld(std.ia* s)
     {
         delete(*(void**)s);
     }
 
-    internal static void ghj(std.li* s)
+    internal static void DeleteHeld(std.li* s)
     {
         delete(*(void**)s);
     }
 
-    internal static std.lj* ghm(std.lj* s)
+    internal static std.lj* InitEmpty(std.lj* s)
     {
         return s;
     }
 
-    internal static void ghn(std.ha* s)
+    internal static void DeleteHeld(std.ha* s)
     {
         delete(*(void**)s);
     }
 
-    internal static std.fn* gho(std.fn* s)
+    internal static std.fn* InitEmpty(std.fn* s)
     {
         return s;
     }
 
-    internal static void ghp(std.eu* s)
+    internal static void DestroyContainer(std.eu* s)
     {
         fdp(s);
     }
 
-    internal static std.lk* ghr(std.lk* s)
+    internal static std.lk* InitEmpty(std.lk* s)
     {
         return s;
     }
 
-    internal static void ghs(std.gs* s)
+    internal static void DeleteHeld(std.gs* s)
     {
         delete(*(void**)s);
     }
 
-    internal static std.ll* ght(std.ex* s, std.ll* t)
+    internal static std.ll* HeadIterator(std.ex* s, std.ll* t)
     {
         *(long*)t = *(long*)s;
         return t;
     }
 
-    internal static void ghu(std.ex* s)
+    internal static void DestroyContainer(std.ex* s)
     {
         ggx(s);
     }
 
-    internal static std.lm* ghx(std.lm* s)
+    internal static std.lm* InitEmpty(std.lm* s)
     {
         return s;
     }
 
-    internal static void ghy(std.ln* s)
+    internal static void DeleteHeld(std.ln* s)
     {
         delete(*(void**)s);
     }
 
-    internal static std.le* gib(std.ld* s, std.le* t, std.eo* _Keyval)
+    internal static std.le* MapFind(std.ld* s, std.le* t, std.eo* _Keyval)
     {
         *(void**)t = giy(s, _Keyval);
         return t;
     }
 
-    internal static bool gie(std.lo* s, std.eo* _Left, std.eo* _Right)
+    internal static bool KeyLess(std.lo* s, std.eo* _Left, std.eo* _Right)
     {
         return glr(_Left, _Right);
     }
 
-    internal static std.lo* gif(std.lh* s, std.lo* t)
+    internal static std.lo* CopyEmpty(std.lh* s, std.lo* t)
     {
         return t;
     }
 
-    internal static std.lp* gig(std.lp* s)
+    internal static std.lp* InitEmpty(std.lp* s)
     {
         return s;
     }
 
-    internal static void gih(std.lr* s)
+    internal static void DeleteHeld(std.lr* s)
     {
         delete(*(void**)s);
     }
 
-    internal static std.le* gii(std.le* s, std.lq* _Pnode, std.ls* _Plist)
+    internal static std.le* IteratorInit(std.le* s, std.lq* _Pnode, std.ls* _Plist)
     {
         *(std.lq**)s = _Pnode;
         return s;
     }
 
-    internal static std.lf* gij(std.le* s)
+    internal static std.lf* IteratorDereference(std.le* s)
     {
         return (std.lf*)(*(byte**)s + 32);
     }
 
-    internal static bool gik(std.la* s, std.la* _Right)
+    internal static bool IteratorEqual(std.la* s, std.la* _Right)
     {
         return *(long*)s == *(long*)_Right;
     }
 
-    internal static std.lq* gil(std.lt* s)
+    internal static std.lq* IteratorNode(std.lt* s)
     {
         return *(std.lq**)s;
     }
@@ -113,125 +113,125 @@ internal unsafe partial class Module1
         return _Val;
     }
 
-    internal static void gip(std.ha* s, std.fk* _Pnode)
+    internal static void FreeNode(std.ha* s, std.fk* _Pnode)
     {
         delete(_Pnode);
     }
 
-    internal static void gir(std.gs* s, std.ft* _Pnode)
+    internal static void FreeNode(std.gs* s, std.ft* _Pnode)
     {
         delete(_Pnode);
     }
 
-    internal static void git(std.ln* s, std.fw* _Pnode)
+    internal static void FreeNode(std.ln* s, std.fw* _Pnode)
     {
         delete(_Pnode);
     }
 
-    internal static std.lv* giu(std.ln* s, std.lv* t)
+    internal static std.lv* CopyEmpty(std.ln* s, std.lv* t)
     {
         return t;
     }
 
-    internal static void giv(std.lv* s, std.fw* _Ptr, ulong _Count)
+    internal static void Deallocate(std.lv* s, std.fw* _Ptr, ulong _Count)
     {
         delete(_Ptr);
     }
 
-    internal static std.eo* giz(std.ld* s, std.lf* _Val)
+    internal static std.eo* MapKeyOf(std.ld* s, std.lf* _Val)
     {
         return (std.eo*)_Val;
     }
 
-    internal static void gjb(std.lr* s, std.lq* _Pnode)
+    internal static void FreeNode(std.lr* s, std.lq* _Pnode)
     {
         delete(_Pnode);
     }
 
-    internal static std.la* gjd(std.la* s, std.lq* _Pnode, std.ls* _Plist)
+    internal static std.la* IteratorInit(std.la* s, std.lq* _Pnode, std.ls* _Plist)
     {
         *(std.lq**)s = _Pnode;
         return s;
     }
 
-    internal static std.lf* gje(std.la* s)
+    internal static std.lf* IteratorDereference(std.la* s)
     {
         return (std.lf*)(*(byte**)s + 32);
     }
 
-    internal static std.ll* gjf(std.ll* s, std.fw* _Pnode, std.fv* _Plist)
+    internal static std.ll* IteratorInit(std.ll* s, std.fw* _Pnode, std.fv* _Plist)
     {
         *(std.fw**)s = _Pnode;
         return s;
     }
 
-    internal static std.ft* gjh(std.gs* s)
+    internal static std.ft* BuyHeadNode(std.gs* s)
     {
         return frs(s, 0L, 0L);
     }
 
-    internal static std.fw* gjj(std.ln* s)
+    internal static std.fw* BuyHeadNode(std.ln* s)
     {
         return gka(s, 0L, 0L);
     }
 
-    internal static std.lv* gjk(std.lv* s)
+    internal static std.lv* InitEmpty(std.lv* s)
     {
         return s;
     }
 
-    internal static void gjl(std.lw* s, std.fw* _Ptr, ulong __unnamed001)
+    internal static void Deallocate(std.lw* s, std.fw* _Ptr, ulong __unnamed001)
     {
         delete(_Ptr);
     }
 
-    internal static std.lq** gjo(std.ld* s)
+    internal static std.lq** MapLeftmostRef(std.ld* s)
     {
         return *(std.lq***)s;
     }
 
-    internal static std.lq** gjp(std.ld* s)
+    internal static std.lq** MapRootRef(std.ld* s)
     {
         return (std.lq**)(*(byte**)s + 8);
     }
 
-    internal static std.lx* gjr(std.lr* s, std.lx* t)
+    internal static std.lx* CopyEmpty(std.lr* s, std.lx* t)
     {
         return t;
     }
 
-    internal static void gjs(std.lx* s, std.lq* _Ptr, ulong _Count)
+    internal static void Deallocate(std.lx* s, std.lq* _Ptr, ulong _Count)
     {
         delete(_Ptr);
     }
 
-    internal static std.lq** gju(std.lq* _Pnode)
+    internal static std.lq** NodeFirstLink(std.lq* _Pnode)
     {
         return (std.lq**)_Pnode;
     }
 
-    internal static std.lt* gjy(std.lt* s, std.lq* _Pnode, std.ls* _Plist)
+    internal static std.lt* IteratorInit(std.lt* s, std.lq* _Pnode, std.ls* _Plist)
     {
         *(std.lq**)s = _Pnode;
         return s;
     }
 
-    internal static std.lw* gkb(std.lw* s)
+    internal static std.lw* InitEmpty(std.lw* s)
     {
         return s;
     }
 
-    internal static std.lq** gke(std.ld* s)
+    internal static std.lq** MapRightmostRef(std.ld* s)
     {
         return (std.lq**)(*(byte**)s + 16);
     }
 
-    internal static std.lx* gkh(std.lx* s)
+    internal static std.lx* InitEmpty(std.lx* s)
     {
         return s;
     }
 
-    internal static void gki(std.ly* s, std.lq* _Ptr, ulong __unnamed001)
+    internal static void Deallocate(std.ly* s, std.lq* _Ptr, ulong __unnamed001)
     {
         delete(_Ptr);
     }
@@ -242,7 +242,7 @@ internal unsafe partial class Module1
         return s;
     }
 
-    internal static std.fw* gko(std.lv* s, ulong _Count)
+    internal static std.fw* AllocateNodes(std.lv* s, ulong _Count)
     {
         void* t = null;
         if (_Count != 0UL)
@@ -260,12 +260,12 @@ internal unsafe partial class Module1
         return (std.fw*)t;
     }
 
-    internal static std.ly* gkq(std.ly* s)
+    internal static std.ly* InitEmpty(std.ly* s)
     {
         return s;
     }
 
-    internal static std.fw* gkt(std.lw* s, ulong _Count)
+    internal static std.fw* AllocateNodes(std.lw* s, ulong _Count)
     {
         void* t = null;
         if (_Count != 0UL)
@@ -283,7 +283,7 @@ internal unsafe partial class Module1
         return (std.fw*)t;
     }
 
-    internal static std.lq* gku(std.lx* s, ulong _Count)
+    internal static std.lq* AllocateNodes(std.lx* s, ulong _Count)
     {
         void* t = null;
         if (_Count != 0UL)
@@ -301,7 +301,7 @@ internal unsafe partial class Module1
         return (std.lq*)t;
     }
 
-    internal static std.lq* gkv(std.ly* s, ulong _Count)
+    internal static std.lq* AllocateNodes(std.ly* s, ulong _Count)
     {
         void* t = null;
         if (_Count != 0UL)
@@ -324,7 +324,7 @@ internal unsafe partial class Module1
         return _Arg;
     }
 
-    internal static std.ke* glk(std.ke* s, std.kt* A_0)
+    internal static std.ke* InitEmpty(std.ke* s, std.kt* A_0)
     {
         return s;
     }
@@ -339,7 +339,7 @@ internal unsafe partial class Module1
         return _Val;
     }
 
-    internal static void glo(std.lv* s, std.fw** _Ptr)
+    internal static void DestroyNodeRef(std.lv* s, std.fw** _Ptr)
     {
     }
 
@@ -348,14 +348,14 @@ internal unsafe partial class Module1
         return _Val;
     }
 
-    internal static void gls(std.km** _Left, std.km** _Right)
+    internal static void Swap(std.km** _Left, std.km** _Right)
     {
         std.km* _Tmp = *_Left;
         *_Left = *_Right;
         *_Right = _Tmp;
     }
 
-    internal static void glt(ulong* _Left, ulong* _Right)
+    internal static void Swap(ulong* _Left, ulong* _Right)
     {
         ulong _Tmp = *_Left;
         *_Left = *_Right;
@@ -367,7 +367,7 @@ internal unsafe partial class Module1
         return _Val;
     }
 
-    internal static std.eo* glv(std.lf* _Val)
+    internal static std.eo* KeyFromValue(std.lf* _Val)
     {
         return (std.eo*)_Val;
     }
@@ -377,16 +377,16 @@ internal unsafe partial class Module1
         return _Val;
     }
 
-    internal static void glx(std.lx* s, std.lq** _Ptr)
+    internal static void DestroyNodeRef(std.lx* s, std.lq** _Ptr)
     {
     }
 
-    internal static void gly(std.lx* s, std.lf* _Ptr)
+    internal static void DestroyValue(std.lx* s, std.lf* _Ptr)
     {
         ggc((std.eo*)_Ptr, true, 0UL);
     }
 
-    internal static void glz(std.lv* s, std.fw** _Ptr, std.fw** t)
+    internal static void ConstructNodeRef(std.lv* s, std.fw** _Ptr, std.fw** t)
     {
         bool constructed = false;
         try
@@ -406,7 +406,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void gma(std.lx* s, std.lq** _Ptr, std.lq** t)
+    internal static void ConstructNodeRef(std.lx* s, std.lq** _Ptr, std.lq** t)
     {
         bool constructed = false;
         try
@@ -426,7 +426,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static std.fw* gmb(ulong _Count, std.fw* __unnamed001)
+    internal static std.fw* AllocateNodes(ulong _Count, std.fw* __unnamed001)
     {
         void* t = null;
         if (_Count != 0UL)
@@ -444,7 +444,7 @@ internal unsafe partial class Module1
         return (std.fw*)t;
     }
 
-    internal static std.lq* gmc(ulong _Count, std.lq* __unnamed001)
+    internal static std.lq* AllocateNodes(ulong _Count, std.lq* __unnamed001)
     {
         void* t = null;
         if (_Count != 0UL)
@@ -462,27 +462,27 @@ internal unsafe partial class Module1
         return (std.lq*)t;
     }
 
-    internal static std.fw* gme(std.hd* s)
+    internal static std.fw* GetPointer(std.hd* s)
     {
         return *(std.fw**)s;
     }
 
-    internal static ulong gmf(std.ex* s)
+    internal static ulong MaxSize(std.ex* s)
     {
         return 230584300921369395UL;
     }
 
-    internal static ulong gmg(std.lv* s)
+    internal static ulong MaxSize(std.lv* s)
     {
         return 230584300921369395UL;
     }
 
-    internal static ulong gmh(std.lw* _Al)
+    internal static ulong TraitsMaxSize(std.lw* _Al)
     {
         return 230584300921369395UL;
     }
 
-    internal static ulong gmi(std.lw* s)
+    internal static ulong MaxSize(std.lw* s)
     {
         return 230584300921369395UL;
     }
@@ -552,7 +552,7 @@ internal unsafe partial class Module1
         return _Arg;
     }
 
-    internal static void gna(std.lw* _Al, std.fw** _Ptr)
+    internal static void TraitsDestroyNodeRef(std.lw* _Al, std.fw** _Ptr)
     {
     }
 
@@ -568,11 +568,11 @@ internal unsafe partial class Module1
         return _Arg;
     }
 
-    internal static void gne(std.ly* _Al, std.lq** _Ptr)
+    internal static void TraitsDestroyNodeRef(std.ly* _Al, std.lq** _Ptr)
     {
     }
 
-    internal static void gnf(std.ly* _Al, std.lf* _Ptr)
+    internal static void TraitsDestroyValue(std.ly* _Al, std.lf* _Ptr)
     {
         ggc((std.eo*)_Ptr, true, 0UL);
     }
@@ -582,7 +582,7 @@ internal unsafe partial class Module1
         return _Arg;
     }
 
-    internal static void gnh(std.lw* _Al, std.fw** _Ptr, std.fw** t)
+    internal static void TraitsConstructNodeRef(std.lw* _Al, std.fw** _Ptr, std.fw** t)
     {
         bool constructed = false;
         try
@@ -607,7 +607,7 @@ internal unsafe partial class Module1
         return _Arg;
     }
 
-    internal static void gnj(std.ly* _Al, std.lq** _Ptr, std.lq** t)
+    internal static void TraitsConstructNodeRef(std.ly* _Al, std.lq** _Ptr, std.lq** t)
     {
         bool constructed = false;
         try
@@ -627,7 +627,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void gnm(std.li* s, std.lq* _Pnode)
+    internal static void FreeNode(std.li* s, std.lq* _Pnode)
     {
         delete(_Pnode);
     }
@@ -644,7 +644,7 @@ internal unsafe partial class Module1
         return s;
     }
 
-    internal static void gnq(std.lx* s, std.lf* _Ptr, std.lc* t)
+    internal static void ConstructValue(std.lx* s, std.lf* _Ptr, std.lc* t)
     {
         bool constructed = false;
         try
@@ -669,7 +669,7 @@ internal unsafe partial class Module1
         return _Arg;
     }
 
-    internal static void gnv(std.lv* s, KeyboardManager.KeyMapItem* _Ptr, KeyboardManager.KeyMapItem* t)
+    internal static void ConstructValue(std.lv* s, KeyboardManager.KeyMapItem* _Ptr, KeyboardManager.KeyMapItem* t)
     {
         bool constructed = false;
         try
@@ -689,7 +689,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void gnx(std.lw* s, std.fw** _Ptr)
+    internal static void DestroyNodeRef(std.lw* s, std.fw** _Ptr)
     {
     }
 
@@ -698,16 +698,16 @@ internal unsafe partial class Module1
         return _Arg;
     }
 
-    internal static void goa(std.ly* s, std.lq** _Ptr)
+    internal static void DestroyNodeRef(std.ly* s, std.lq** _Ptr)
     {
     }
 
-    internal static void gob(std.ly* s, std.lf* _Ptr)
+    internal static void DestroyValue(std.ly* s, std.lf* _Ptr)
     {
         ggc((std.eo*)_Ptr, true, 0UL);
     }
 
-    internal static void goc(std.lw* s, std.fw** _Ptr, std.fw** t)
+    internal static void ConstructNodeRef(std.lw* s, std.fw** _Ptr, std.fw** t)
     {
         bool constructed = false;
         try
@@ -727,7 +727,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void god(std.ly* s, std.lq** _Ptr, std.lq** t)
+    internal static void ConstructNodeRef(std.ly* s, std.lq** _Ptr, std.lq** t)
     {
         bool constructed = false;
         try
@@ -747,7 +747,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void* gof(std.lf* s, uint A_0)
+    internal static void* DeletePair(std.lf* s, uint A_0)
     {
         ggc((std.eo*)s, true, 0UL);
         if ((A_0 & 1U) != 0U)
@@ -757,32 +757,32 @@ internal unsafe partial class Module1
         return s;
     }
 
-    internal static void gog(std.lf* s)
+    internal static void DestroyPair(std.lf* s)
     {
         ggc((std.eo*)s, true, 0UL);
     }
 
-    internal static ulong goh(std.ld* s)
+    internal static ulong MaxSize(std.ld* s)
     {
         return 256204778801521550UL;
     }
 
-    internal static ulong goi(std.lx* s)
+    internal static ulong MaxSize(std.lx* s)
     {
         return 256204778801521550UL;
     }
 
-    internal static ulong goj(std.ly* _Al)
+    internal static ulong TraitsMaxSize(std.ly* _Al)
     {
         return 256204778801521550UL;
     }
 
-    internal static ulong gok(std.ly* s)
+    internal static ulong MaxSize(std.ly* s)
     {
         return 256204778801521550UL;
     }
 
-    internal static void gol(std.ly* _Al, std.lf* _Ptr, std.lc* s)
+    internal static void TraitsConstructValue(std.ly* _Al, std.lf* _Ptr, std.lc* s)
     {
         bool constructed = false;
         try
@@ -802,7 +802,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static std.lq* gom(std.ld* s, std.lq* _Node, std.lf* __unnamed001)
+    internal static std.lq* ReturnNode(std.ld* s, std.lq* _Node, std.lf* __unnamed001)
     {
         return _Node;
     }
@@ -817,7 +817,7 @@ internal unsafe partial class Module1
         return _Arg;
     }
 
-    internal static void gop(std.lw* _Al, KeyboardManager.KeyMapItem* _Ptr, KeyboardManager.KeyMapItem* s)
+    internal static void TraitsConstructValue(std.lw* _Al, KeyboardManager.KeyMapItem* _Ptr, KeyboardManager.KeyMapItem* s)
     {
         bool constructed = false;
         try
@@ -837,7 +837,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void gor(std.ly* s, std.lf* _Ptr, std.lc* t)
+    internal static void ConstructValue(std.ly* s, std.lf* _Ptr, std.lc* t)
     {
         bool constructed = false;
         try
@@ -857,7 +857,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void gos(std.lw* s, KeyboardManager.KeyMapItem* _Ptr, KeyboardManager.KeyMapItem* t)
+    internal static void ConstructValue(std.lw* s, KeyboardManager.KeyMapItem* _Ptr, KeyboardManager.KeyMapItem* t)
     {
         bool constructed = false;
         try
@@ -877,11 +877,11 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static std.eo* gdu(std.eo* s, std.eo* _Right)
+    internal static std.eo* AssignString(std.eo* s, std.eo* _Right)
     {
         return gdu(s, _Right, 0UL, System.UInt64.MaxValue);
     }
-    internal static std.eo* ivg(std.eo* s, std.eo* _Right)
+    internal static std.eo* CopyAssignString(std.eo* s, std.eo* _Right)
     {
         if (s != _Right)
         {
@@ -890,28 +890,28 @@ internal unsafe partial class Module1
         return s;
     }
 
-    internal static void gpa()
+    internal static void InitVicPixelSize13()
     {
         s_vicPixelSize13 = s_vicPixelSize / 3f;
     }
 
-    internal static void gpb()
+    internal static void InitVicPixelSize23()
     {
         s_vicPixelSize23 = (float)(((double)s_vicPixelSize * 2.0) / 3.0);
     }
 
-    internal static std.mj* gpc(std.mi* s, std.mj* t)
+    internal static std.mj* VectorBegin(std.mi* s, std.mj* t)
     {
         *(long*)t = *(long*)s;
         return t;
     }
 
-    internal static LayerTransformGroup* gpe(std.mi* s, ulong _Pos)
+    internal static LayerTransformGroup* VectorAt(std.mi* s, ulong _Pos)
     {
         return (LayerTransformGroup*)(*(byte**)s + (long)(_Pos * 92UL));
     }
 
-    internal static void gpk(std.mi* s, LayerTransformGroup* _First, LayerTransformGroup* _Last)
+    internal static void DestroyRange(std.mi* s, LayerTransformGroup* _First, LayerTransformGroup* _Last)
     {
     }
 
@@ -919,61 +919,61 @@ internal unsafe partial class Module1
     {
     }
 
-    internal static std.mk* gpo(std.mk* s)
+    internal static std.mk* InitEmpty(std.mk* s)
     {
         return s;
     }
 
-    internal static std.mm* gpp(std.ml* s, std.mm* t)
+    internal static std.mm* CopyEmpty(std.ml* s, std.mm* t)
     {
         return t;
     }
 
-    internal static std.mj* gpq(std.mj* s, LayerTransformGroup* _Parg, std._Container_base0* _Pvector)
+    internal static std.mj* IteratorInit(std.mj* s, LayerTransformGroup* _Parg, std._Container_base0* _Pvector)
     {
         *(LayerTransformGroup**)s = _Parg;
         return s;
     }
 
-    internal static std.mj* gpr(std.mj* s, long _Off)
+    internal static std.mj* IteratorAdvance(std.mj* s, long _Off)
     {
         *(long*)s = *(long*)s + (_Off * 92L);
         return s;
     }
 
-    internal static ulong gpt(std.mi* s)
+    internal static ulong MaxSize(std.mi* s)
     {
         return 200508087757712517UL;
     }
 
-    internal static std.mm* gpx(std.mm* s)
+    internal static std.mm* InitEmpty(std.mm* s)
     {
         return s;
     }
 
-    internal static void gpy(std.mm* s, LayerTransformGroup* _Ptr, ulong _Count)
+    internal static void Deallocate(std.mm* s, LayerTransformGroup* _Ptr, ulong _Count)
     {
         delete(_Ptr);
     }
 
-    internal static std.mh* gpz(std.mh* s, LayerTransformGroup* _Parg, std._Container_base0* _Pvector)
+    internal static std.mh* IteratorInit(std.mh* s, LayerTransformGroup* _Parg, std._Container_base0* _Pvector)
     {
         *(LayerTransformGroup**)s = _Parg;
         return s;
     }
 
-    internal static std.mh* gqa(std.mh* s, long _Off)
+    internal static std.mh* IteratorAdvance(std.mh* s, long _Off)
     {
         *(long*)s = *(long*)s + (_Off * 92L);
         return s;
     }
 
-    internal static void gqc(std.mk* s, LayerTransformGroup* _Ptr, ulong __unnamed001)
+    internal static void Deallocate(std.mk* s, LayerTransformGroup* _Ptr, ulong __unnamed001)
     {
         delete(_Ptr);
     }
 
-    internal static LayerTransformGroup* gqd(std.mm* s, ulong _Count)
+    internal static LayerTransformGroup* Allocate(std.mm* s, ulong _Count)
     {
         void* t = null;
         if (_Count != 0UL)
@@ -991,12 +991,12 @@ internal unsafe partial class Module1
         return (LayerTransformGroup*)t;
     }
 
-    internal static ulong gqe(std.mm* s)
+    internal static ulong MaxSize(std.mm* s)
     {
         return 200508087757712517UL;
     }
 
-    internal static LayerTransformGroup* gqf(std.mk* s, ulong _Count)
+    internal static LayerTransformGroup* Allocate(std.mk* s, ulong _Count)
     {
         void* t = null;
         if (_Count != 0UL)
@@ -1014,12 +1014,12 @@ internal unsafe partial class Module1
         return (LayerTransformGroup*)t;
     }
 
-    internal static ulong gqg(std.mk* _Al)
+    internal static ulong TraitsMaxSize(std.mk* _Al)
     {
         return 200508087757712517UL;
     }
 
-    internal static ulong gqh(std.mk* s)
+    internal static ulong MaxSize(std.mk* s)
     {
         return 200508087757712517UL;
     }
@@ -1029,11 +1029,11 @@ internal unsafe partial class Module1
         return _Val;
     }
 
-    internal static void gqm(LayerTransformGroup* _First, LayerTransformGroup* _Last, std.mm* _Al)
+    internal static void DestroyRange(LayerTransformGroup* _First, LayerTransformGroup* _Last, std.mm* _Al)
     {
     }
 
-    internal static LayerTransformGroup* gqo(ulong _Count, LayerTransformGroup* __unnamed001)
+    internal static LayerTransformGroup* Allocate(ulong _Count, LayerTransformGroup* __unnamed001)
     {
         void* t = null;
         if (_Count != 0UL)
@@ -1067,7 +1067,7 @@ internal unsafe partial class Module1
         return ar_ret;
     }
 
-    internal static void gqm(LayerTransformGroup* _First, LayerTransformGroup* _Last, std.mm* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
+    internal static void DestroyRange(LayerTransformGroup* _First, LayerTransformGroup* _Last, std.mm* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
     {
     }
 
@@ -1082,7 +1082,7 @@ internal unsafe partial class Module1
         return _Arg;
     }
 
-    internal static void gqy(std.mm* s, LayerTransformGroup* _Ptr)
+    internal static void DestroyElement(std.mm* s, LayerTransformGroup* _Ptr)
     {
     }
 
@@ -1097,13 +1097,13 @@ internal unsafe partial class Module1
         return gre(_First, _Last, _Dest, _Al, 0L, t);
     }
 
-    internal static LayerTransformGroup** grb(LayerTransformGroup** _Dest, LayerTransformGroup* _Src)
+    internal static LayerTransformGroup** StorePointer(LayerTransformGroup** _Dest, LayerTransformGroup* _Src)
     {
         *_Dest = _Src;
         return _Dest;
     }
 
-    internal static void grc(std.mk* _Al, LayerTransformGroup* _Ptr)
+    internal static void TraitsDestroyElement(std.mk* _Al, LayerTransformGroup* _Ptr)
     {
     }
 
@@ -1112,7 +1112,7 @@ internal unsafe partial class Module1
         return null;
     }
 
-    internal static void grf(std.mk* s, LayerTransformGroup* _Ptr)
+    internal static void DestroyElement(std.mk* s, LayerTransformGroup* _Ptr)
     {
     }
 
@@ -1126,7 +1126,7 @@ internal unsafe partial class Module1
         return _Arg;
     }
 
-    internal static void grl(int* _Left, int* _Right)
+    internal static void Swap(int* _Left, int* _Right)
     {
         int _Tmp = *_Left;
         *_Left = *_Right;
@@ -1138,133 +1138,133 @@ internal unsafe partial class Module1
         return (ulong)unHigh << 32 | unLow;
     }
 
-    internal static std.oe* gtj(std.od* s, std.oe* t)
+    internal static std.oe* ListEnd(std.od* s, std.oe* t)
     {
         *(long*)t = *(long*)s;
         return t;
     }
 
-    internal static VideoEncoderBuffer** gtq(std.oe* s)
+    internal static VideoEncoderBuffer** IteratorDereference(std.oe* s)
     {
         return (VideoEncoderBuffer**)(*(byte**)s + 16);
     }
 
-    internal static bool gts(std.ob* s, std.ob* _Right)
+    internal static bool IteratorNotEqual(std.ob* s, std.ob* _Right)
     {
         return *(long*)s != *(long*)_Right;
     }
 
-    internal static void gva(std.oo* s)
+    internal static void DeleteHeld(std.oo* s)
     {
         delete(*(void**)s);
     }
 
-    internal static std.op* gvj(std.od* s, std.op* t)
+    internal static std.op* ListEnd(std.od* s, std.op* t)
     {
         *(long*)t = *(long*)s;
         return t;
     }
 
-    internal static void gvl(std.od* s)
+    internal static void DestroyContainer(std.od* s)
     {
         gto(s);
     }
 
-    internal static void gvn(std.oo* s, std.os* _Pnode)
+    internal static void FreeNode(std.oo* s, std.os* _Pnode)
     {
         delete(_Pnode);
     }
 
-    internal static std.oq* gvo(std.oq* s)
+    internal static std.oq* InitEmpty(std.oq* s)
     {
         return s;
     }
 
-    internal static void gvp(std.ot* s)
+    internal static void DeleteHeld(std.ot* s)
     {
         delete(*(void**)s);
     }
 
-    internal static std.os** gvq(std.os* _Pnode)
+    internal static std.os** NodeFirstLink(std.os* _Pnode)
     {
         return (std.os**)(_Pnode);
     }
 
-    internal static std.oe* gvs(std.oe* s, std.os* _Pnode, std.ou* _Plist)
+    internal static std.oe* IteratorInit(std.oe* s, std.os* _Pnode, std.ou* _Plist)
     {
         *(std.os**)s = _Pnode;
         return s;
     }
 
-    internal static VideoEncoderBuffer** gvt(std.ob* s)
+    internal static VideoEncoderBuffer** IteratorDereference(std.ob* s)
     {
         return (VideoEncoderBuffer**)(*(byte**)s + 16);
     }
 
-    internal static bool gvu(std.ob* s, std.ob* _Right)
+    internal static bool IteratorEqual(std.ob* s, std.ob* _Right)
     {
         return *(long*)s == *(long*)_Right;
     }
 
-    internal static void gvy(std.ot* s, std.os* _Pnode)
+    internal static void FreeNode(std.ot* s, std.os* _Pnode)
     {
         delete(_Pnode);
     }
 
-    internal static std.ov* gvz(std.ot* s, std.ov* t)
+    internal static std.ov* CopyEmpty(std.ot* s, std.ov* t)
     {
         return t;
     }
 
-    internal static void gwa(std.ov* s, std.os* _Ptr, ulong _Count)
+    internal static void Deallocate(std.ov* s, std.os* _Ptr, ulong _Count)
     {
         delete(_Ptr);
     }
 
-    internal static std.ob* gwc(std.ob* s, std.os* _Pnode, std.ou* _Plist)
+    internal static std.ob* IteratorInit(std.ob* s, std.os* _Pnode, std.ou* _Plist)
     {
         *(std.os**)s = _Pnode;
         return s;
     }
 
-    internal static std.op* gwe(std.op* s, std.os* _Pnode, std.ou* _Plist)
+    internal static std.op* IteratorInit(std.op* s, std.os* _Pnode, std.ou* _Plist)
     {
         *(std.os**)s = _Pnode;
         return s;
     }
 
-    internal static std.os* gwf(std.ot* s)
+    internal static std.os* BuyHeadNode(std.ot* s)
     {
         return gwl(s, 0L, 0L);
     }
 
-    internal static std.ov* gwg(std.ov* s)
+    internal static std.ov* InitEmpty(std.ov* s)
     {
         return s;
     }
 
-    internal static void gwh(std.ow* s, std.os* _Ptr, ulong __unnamed001)
+    internal static void Deallocate(std.ow* s, std.os* _Ptr, ulong __unnamed001)
     {
         delete(_Ptr);
     }
 
-    internal static std.oc* gwj(std.oc* s, std.os* _Pnode, std.ou* _Plist)
+    internal static std.oc* IteratorInit(std.oc* s, std.os* _Pnode, std.ou* _Plist)
     {
         *(std.os**)s = _Pnode;
         return s;
     }
 
-    internal static std.os* gwk(std.oc* s)
+    internal static std.os* IteratorNode(std.oc* s)
     {
         return *(std.os**)s;
     }
 
-    internal static std.ow* gwm(std.ow* s)
+    internal static std.ow* InitEmpty(std.ow* s)
     {
         return s;
     }
 
-    internal static std.os* gwn(std.ov* s, ulong _Count)
+    internal static std.os* AllocateNodes(std.ov* s, ulong _Count)
     {
         void* t = null;
         if (_Count != 0UL)
@@ -1282,7 +1282,7 @@ internal unsafe partial class Module1
         return (std.os*)t;
     }
 
-    internal static std.os* gwo(std.ow* s, ulong _Count)
+    internal static std.os* AllocateNodes(std.ow* s, ulong _Count)
     {
         void* t = null;
         if (_Count != 0UL)
@@ -1315,15 +1315,15 @@ internal unsafe partial class Module1
         return _Val;
     }
 
-    internal static void gwt(std.ov* s, std.os** _Ptr)
+    internal static void DestroyNodeRef(std.ov* s, std.os** _Ptr)
     {
     }
 
-    internal static void gwu(std.ov* s, VideoEncoderBuffer** _Ptr)
+    internal static void DestroyValue(std.ov* s, VideoEncoderBuffer** _Ptr)
     {
     }
 
-    internal static void gwv(std.ov* s, std.os** _Ptr, std.os** t)
+    internal static void ConstructNodeRef(std.ov* s, std.os** _Ptr, std.os** t)
     {
         bool constructed = false;
         try
@@ -1343,7 +1343,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static std.os* gww(ulong _Count, std.os* __unnamed001)
+    internal static std.os* AllocateNodes(ulong _Count, std.os* __unnamed001)
     {
         void* t = null;
         if (_Count != 0UL)
@@ -1361,22 +1361,22 @@ internal unsafe partial class Module1
         return (std.os*)t;
     }
 
-    internal static ulong gwy(std.od* s)
+    internal static ulong MaxSize(std.od* s)
     {
         return 768614336404564650UL;
     }
 
-    internal static ulong gwz(std.ov* s)
+    internal static ulong MaxSize(std.ov* s)
     {
         return 768614336404564650UL;
     }
 
-    internal static ulong gxa(std.ow* _Al)
+    internal static ulong TraitsMaxSize(std.ow* _Al)
     {
         return 768614336404564650UL;
     }
 
-    internal static ulong gxb(std.ow* s)
+    internal static ulong MaxSize(std.ow* s)
     {
         return 768614336404564650UL;
     }
@@ -1386,11 +1386,11 @@ internal unsafe partial class Module1
         return _Arg;
     }
 
-    internal static void gxe(std.ow* _Al, std.os** _Ptr)
+    internal static void TraitsDestroyNodeRef(std.ow* _Al, std.os** _Ptr)
     {
     }
 
-    internal static void gxf(std.ow* _Al, VideoEncoderBuffer** _Ptr)
+    internal static void TraitsDestroyValue(std.ow* _Al, VideoEncoderBuffer** _Ptr)
     {
     }
 
