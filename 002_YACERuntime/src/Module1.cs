@@ -150,13 +150,13 @@ internal partial class Module1
         {
             if (768614336404564650UL < _Count)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
             memory = @new(_Count * 24UL);
             if (memory == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -175,13 +175,13 @@ internal partial class Module1
         {
             if (768614336404564650UL < _Count)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
             memory = @new(_Count * 24UL);
             if (memory == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -221,13 +221,13 @@ internal partial class Module1
         {
             if (768614336404564650UL < _Count)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
             memory = @new(_Count * 24UL);
             if (memory == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -640,13 +640,13 @@ internal partial class Module1
         {
             if (576460752303423487UL < _Count)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
             memory = @new(_Count * 32UL);
             if (memory == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -660,13 +660,13 @@ internal partial class Module1
         {
             if (576460752303423487UL < _Count)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
             memory = @new(_Count * 32UL);
             if (memory == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -680,13 +680,13 @@ internal partial class Module1
         {
             if (576460752303423487UL < _Count)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
             memory = @new(_Count * 32UL);
             if (memory == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -700,13 +700,13 @@ internal partial class Module1
         {
             if (576460752303423487UL < _Count)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
             memory = @new(_Count * 32UL);
             if (memory == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -815,13 +815,13 @@ internal partial class Module1
         {
             if (576460752303423487UL < _Count)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
             memory = @new(_Count * 32UL);
             if (memory == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -835,13 +835,13 @@ internal partial class Module1
         {
             if (576460752303423487UL < _Count)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
             memory = @new(_Count * 32UL);
             if (memory == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }

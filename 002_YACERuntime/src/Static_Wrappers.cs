@@ -253,7 +253,7 @@ internal unsafe partial class Module1
             }
             if (t == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -276,7 +276,7 @@ internal unsafe partial class Module1
             }
             if (t == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -294,7 +294,7 @@ internal unsafe partial class Module1
             }
             if (t == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -312,7 +312,7 @@ internal unsafe partial class Module1
             }
             if (t == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -437,7 +437,7 @@ internal unsafe partial class Module1
             }
             if (t == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -455,7 +455,7 @@ internal unsafe partial class Module1
             }
             if (t == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -984,7 +984,7 @@ internal unsafe partial class Module1
             }
             if (t == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -1007,7 +1007,7 @@ internal unsafe partial class Module1
             }
             if (t == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -1044,7 +1044,7 @@ internal unsafe partial class Module1
             }
             if (t == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -1275,7 +1275,7 @@ internal unsafe partial class Module1
             }
             if (t == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -1293,7 +1293,7 @@ internal unsafe partial class Module1
             }
             if (t == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -1354,7 +1354,7 @@ internal unsafe partial class Module1
             }
             if (t == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }

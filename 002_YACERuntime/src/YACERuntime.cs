@@ -236,7 +236,7 @@ internal partial class Module1
         {
             if (_Count > ulong.MaxValue / 96ul || (memory = @new(_Count * 96ul)) == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -250,7 +250,7 @@ internal partial class Module1
         {
             if (_Count > ulong.MaxValue / 96ul || (memory = @new(_Count * 96ul)) == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -319,7 +319,7 @@ internal partial class Module1
         {
             if (_Count > ulong.MaxValue / 96ul || (memory = @new(_Count * 96ul)) == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -563,7 +563,7 @@ internal partial class Module1
         {
             if (_Count > (ulong)long.MaxValue || (memory = @new(_Count * 2ul)) == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -577,7 +577,7 @@ internal partial class Module1
         {
             if (_Count > (ulong)long.MaxValue || (memory = @new(_Count * 2ul)) == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }
@@ -591,7 +591,7 @@ internal partial class Module1
         {
             if (_Count > (ulong)long.MaxValue || (memory = @new(_Count * 2ul)) == null)
             {
-                hor();
+                ThrowBadAlloc();
                 return null;
             }
         }

@@ -7,7 +7,7 @@ internal unsafe partial class Module1
     internal static void* s_hMod;
     internal static float s_vicPixelSize = 1f, s_vicPixelSize13, s_vicPixelSize23;
 
-    internal static void hor() => throw new InsufficientMemoryException();
+    internal static void ThrowBadAlloc() => throw new InsufficientMemoryException();
 
     internal static std.eo* gdu(std.eo* s, std.eo* right, ulong pos, ulong count) => s;
     internal static std.cm* exi(std.cm* s, std.cm* right, ulong pos, ulong count) => s;
