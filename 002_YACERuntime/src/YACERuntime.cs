@@ -61,7 +61,7 @@ internal partial class Module1
 
     internal static unsafe std.ch* IteratorNext(std.ch* self)
     {
-        eti((std.cw*)self);
+        IncrementIterator((std.cw*)self);
         return self;
     }
 
@@ -387,7 +387,7 @@ internal partial class Module1
 
     internal static unsafe std.ch* IteratorDecrement(std.ch* self)
     {
-        evv((std.cw*)self);
+        DecrementIterator((std.cw*)self);
         return self;
     }
 
@@ -432,7 +432,7 @@ internal partial class Module1
 
     internal static unsafe std.ct* IteratorDecrement(std.ct* self)
     {
-        evv((std.cw*)self);
+        DecrementIterator((std.cw*)self);
         return self;
     }
 
@@ -852,7 +852,7 @@ internal partial class Module1
 
     internal static unsafe std.et* IteratorNext(std.et* self)
     {
-        fib((std.fy*)self);
+        IncrementIterator((std.fy*)self);
         return self;
     }
 
@@ -1041,7 +1041,7 @@ internal partial class Module1
 
     internal static unsafe std.dy* IteratorNext(std.dy* self)
     {
-        fib((std.fy*)self);
+        IncrementIterator((std.fy*)self);
         return self;
     }
 

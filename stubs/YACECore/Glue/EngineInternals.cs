@@ -48,9 +48,9 @@ internal unsafe partial class Module1
     internal static void gou(std.lf* dest, std.lc* src) { }
     internal static void fgv(std.gj* s, std.gj* right) { }
     internal static void fgy(std.gk* s, std.gk* right) { }
-    internal static void eti(std.cw* s) { }
-    internal static void evv(std.cw* s) { }
-    internal static void fib(std.fy* s) { }
+    internal static void IncrementIterator(std.cw* s) { }
+    internal static void DecrementIterator(std.cw* s) { }
+    internal static void IncrementIterator(std.fy* s) { }
     internal static void gks(std.lt* s) { }
     internal static void gnp(std.lt* s) { }
     internal static void fdp(std.eu* s) { }
