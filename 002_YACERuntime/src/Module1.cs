@@ -475,13 +475,13 @@ internal partial class Module1
 
     internal static unsafe std.dx* FindKeyCode(std.er* self, std.dx* result, int* _Keyval)
     {
-        *(long*)result = (long)ivk(self, _Keyval);
+        *(long*)result = (long)FindNode(self, _Keyval);
         return result;
     }
 
     internal static unsafe std.dx* LowerBoundKeyCode(std.er* self, std.dx* result, int* _Keyval)
     {
-        *(long*)result = (long)hem(self, _Keyval);
+        *(long*)result = (long)LowerBoundNode(self, _Keyval);
         return result;
     }
 

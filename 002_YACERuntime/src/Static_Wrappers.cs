@@ -63,7 +63,7 @@ internal unsafe partial class Module1
 
     internal static std.le* MapFind(std.ld* s, std.le* t, std.eo* _Keyval)
     {
-        *(void**)t = giy(s, _Keyval);
+        *(void**)t = FindNode(s, _Keyval);
         return t;
     }
 

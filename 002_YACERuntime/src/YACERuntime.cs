@@ -95,7 +95,7 @@ internal partial class Module1
 
     internal static unsafe std.ct* MapFind(std.cn* self, std.ct* result, std.cm* _Keyval)
     {
-        *(void**)result = etn(self, _Keyval);
+        *(void**)result = FindNode(self, _Keyval);
         return result;
     }
 
@@ -967,7 +967,7 @@ internal partial class Module1
 
     internal static unsafe std.et* MapFind(std.es* self, std.et* result, int* _Keyval)
     {
-        *(void**)result = fhp(self, _Keyval);
+        *(void**)result = FindNode(self, _Keyval);
         return result;
     }
 
@@ -1092,7 +1092,7 @@ internal partial class Module1
 
     internal static unsafe std.gc* MapFind(std.fb* self, std.gc* result, ViewModes* _Keyval)
     {
-        *(void**)result = fii(self, _Keyval);
+        *(void**)result = FindNode(self, _Keyval);
         return result;
     }
 
@@ -1125,7 +1125,7 @@ internal partial class Module1
 
     internal static unsafe std.gg* MapFind(std.fc* self, std.gg* result, ViewModes* _Keyval)
     {
-        *(void**)result = fip(self, _Keyval);
+        *(void**)result = FindNode(self, _Keyval);
         return result;
     }
 

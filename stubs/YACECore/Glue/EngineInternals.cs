@@ -17,13 +17,13 @@ internal unsafe partial class Module1
     internal static bool euw(std.cm* left, std.cm* right) => false;
     internal static bool glr(std.eo* left, std.eo* right) => false;
 
-    internal static void* etn(std.cn* s, std.cm* key) => null;
-    internal static void* fhp(std.es* s, int* key) => null;
-    internal static void* fii(std.fb* s, ViewModes* key) => null;
-    internal static void* fip(std.fc* s, ViewModes* key) => null;
-    internal static void* giy(std.ld* s, std.eo* key) => null;
-    internal static void* hem(std.er* s, int* key) => null;
-    internal static void* ivk(std.er* s, int* key) => null;
+    internal static void* FindNode(std.cn* s, std.cm* key) => null;
+    internal static void* FindNode(std.es* s, int* key) => null;
+    internal static void* FindNode(std.fb* s, ViewModes* key) => null;
+    internal static void* FindNode(std.fc* s, ViewModes* key) => null;
+    internal static void* FindNode(std.ld* s, std.eo* key) => null;
+    internal static void* LowerBoundNode(std.er* s, int* key) => null;
+    internal static void* FindNode(std.er* s, int* key) => null;
     internal static void fhk(std.er* s, std.fj* result, int* key) { }
     internal static std.eq* fob(std.er* s, std.eq* result, bool leftish, int* value, std._Nil nil) => result;
     internal static std.eq* hgm(std.er* s, std.eq* result, bool leftish, int* value, std._Nil nil) => result;
