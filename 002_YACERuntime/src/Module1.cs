@@ -1079,14 +1079,14 @@ internal partial class Module1
 
     internal static unsafe std.cm* AssignString(std.cm* self, std.cm* _Right)
     {
-        return exi(self, _Right, 0UL, ulong.MaxValue);
+        return AssignString(self, _Right, 0UL, ulong.MaxValue);
     }
 
     internal static unsafe std.cm* CopyAssignString(std.cm* self, std.cm* _Right)
     {
         if (self != _Right)
         {
-            exi(self, _Right, 0UL, ulong.MaxValue);
+            AssignString(self, _Right, 0UL, ulong.MaxValue);
         }
         return self;
     }

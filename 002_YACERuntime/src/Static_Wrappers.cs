@@ -69,7 +69,7 @@ internal unsafe partial class Module1
 
     internal static bool KeyLess(std.lo* s, std.eo* _Left, std.eo* _Right)
     {
-        return glr(_Left, _Right);
+        return StringLess(_Left, _Right);
     }
 
     internal static std.lo* CopyEmpty(std.lh* s, std.lo* t)
@@ -383,7 +383,7 @@ internal unsafe partial class Module1
 
     internal static void DestroyValue(std.lx* s, std.lf* _Ptr)
     {
-        ggc((std.eo*)_Ptr, true, 0UL);
+        TidyString((std.eo*)_Ptr, true, 0UL);
     }
 
     internal static void ConstructNodeRef(std.lv* s, std.fw** _Ptr, std.fw** t)
@@ -574,7 +574,7 @@ internal unsafe partial class Module1
 
     internal static void TraitsDestroyValue(std.ly* _Al, std.lf* _Ptr)
     {
-        ggc((std.eo*)_Ptr, true, 0UL);
+        TidyString((std.eo*)_Ptr, true, 0UL);
     }
 
     internal static std.fw** gng(std.fw** _Arg)
@@ -704,7 +704,7 @@ internal unsafe partial class Module1
 
     internal static void DestroyValue(std.ly* s, std.lf* _Ptr)
     {
-        ggc((std.eo*)_Ptr, true, 0UL);
+        TidyString((std.eo*)_Ptr, true, 0UL);
     }
 
     internal static void ConstructNodeRef(std.lw* s, std.fw** _Ptr, std.fw** t)
@@ -749,7 +749,7 @@ internal unsafe partial class Module1
 
     internal static void* DeletePair(std.lf* s, uint A_0)
     {
-        ggc((std.eo*)s, true, 0UL);
+        TidyString((std.eo*)s, true, 0UL);
         if ((A_0 & 1U) != 0U)
         {
             delete(s);
@@ -759,7 +759,7 @@ internal unsafe partial class Module1
 
     internal static void DestroyPair(std.lf* s)
     {
-        ggc((std.eo*)s, true, 0UL);
+        TidyString((std.eo*)s, true, 0UL);
     }
 
     internal static ulong MaxSize(std.ld* s)
@@ -879,13 +879,13 @@ internal unsafe partial class Module1
 
     internal static std.eo* AssignString(std.eo* s, std.eo* _Right)
     {
-        return gdu(s, _Right, 0UL, System.UInt64.MaxValue);
+        return AssignString(s, _Right, 0UL, System.UInt64.MaxValue);
     }
     internal static std.eo* CopyAssignString(std.eo* s, std.eo* _Right)
     {
         if (s != _Right)
         {
-            gdu(s, _Right, 0UL, System.UInt64.MaxValue);
+            AssignString(s, _Right, 0UL, System.UInt64.MaxValue);
         }
         return s;
     }

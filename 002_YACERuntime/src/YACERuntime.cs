@@ -117,7 +117,7 @@ internal partial class Module1
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool KeyLess(std.cr* self, std.cm* _Left, std.cm* _Right)
     {
-        return euw(_Left, _Right);
+        return StringLess(_Left, _Right);
     }
 
     internal static unsafe std.cr* CopyEmpty(std.cp* self, std.cr* result)
@@ -499,7 +499,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyKey(std.cm* self)
     {
-        ezi(self, true, 0ul);
+        TidyString(self, true, 0ul);
     }
 
     internal static unsafe void InitFromAllocator(std.dj* self, std.dl* allocator)
@@ -746,7 +746,7 @@ internal partial class Module1
     {
         if (self != _Right)
         {
-            ezi(self, true, 0ul);
+            TidyString(self, true, 0ul);
             ezj(self, _Right);
         }
         return self;

@@ -9,13 +9,13 @@ internal unsafe partial class Module1
 
     internal static void ThrowBadAlloc() => throw new InsufficientMemoryException();
 
-    internal static std.eo* gdu(std.eo* s, std.eo* right, ulong pos, ulong count) => s;
-    internal static std.cm* exi(std.cm* s, std.cm* right, ulong pos, ulong count) => s;
-    internal static void ezi(std.cm* s, bool built, ulong newSize) { }
+    internal static std.eo* AssignString(std.eo* s, std.eo* right, ulong pos, ulong count) => s;
+    internal static std.cm* AssignString(std.cm* s, std.cm* right, ulong pos, ulong count) => s;
+    internal static void TidyString(std.cm* s, bool built, ulong newSize) { }
     internal static void ezj(std.cm* s, std.cm* right) { }
-    internal static void ggc(std.eo* s, bool built, ulong newSize) { }
-    internal static bool euw(std.cm* left, std.cm* right) => false;
-    internal static bool glr(std.eo* left, std.eo* right) => false;
+    internal static void TidyString(std.eo* s, bool built, ulong newSize) { }
+    internal static bool StringLess(std.cm* left, std.cm* right) => false;
+    internal static bool StringLess(std.eo* left, std.eo* right) => false;
 
     internal static void* FindNode(std.cn* s, std.cm* key) => null;
     internal static void* FindNode(std.es* s, int* key) => null;
