@@ -109,7 +109,7 @@ internal partial class Module1
 
     internal static unsafe std.pt* BuyListHeadNode(std.pr* self)
     {
-        return gyv(self, 0L, 0L);
+        return BuyNode(self, 0L, 0L);
     }
 
     internal static unsafe std.pu* GetListNodeAllocator(std.pr* self, std.pu* result)
@@ -561,7 +561,7 @@ internal partial class Module1
 
     internal static unsafe std.rl* BuyScreenHeadNode(std.rm* self)
     {
-        return hfm(self, 0L, 0L);
+        return BuyNode(self, 0L, 0L);
     }
 
     internal static unsafe std.ru* SelectScreenNodeAllocator(std.ru* self)
@@ -576,7 +576,7 @@ internal partial class Module1
 
     internal static unsafe std.rr* BuyLayerHeadNode(std.rs* self)
     {
-        return hfo(self, 0L, 0L);
+        return BuyNode(self, 0L, 0L);
     }
 
     internal static unsafe std.rv* SelectLayerNodeAllocator(std.rv* self)
@@ -1024,7 +1024,7 @@ internal partial class Module1
 
     internal static unsafe std.fk* BuyKeyCodeNode(std.er* self, std._Nil nil, int* _Val)
     {
-        return hjg((std.ia*)self, _Val);
+        return BuyNode((std.ia*)self, _Val);
     }
 
     internal static unsafe void ConstructScreenNodeSlotViaTraits(std.rw* self, std.rl** _Ptr, std.rl** value)

@@ -167,12 +167,12 @@ internal unsafe partial class Module1
 
     internal static std.ft* BuyHeadNode(std.gs* s)
     {
-        return frs(s, 0L, 0L);
+        return BuyNode(s, 0L, 0L);
     }
 
     internal static std.fw* BuyHeadNode(std.ln* s)
     {
-        return gka(s, 0L, 0L);
+        return BuyNode(s, 0L, 0L);
     }
 
     internal static std.lv* InitEmpty(std.lv* s)
@@ -1235,7 +1235,7 @@ internal unsafe partial class Module1
 
     internal static std.os* BuyHeadNode(std.ot* s)
     {
-        return gwl(s, 0L, 0L);
+        return BuyNode(s, 0L, 0L);
     }
 
     internal static std.ov* InitEmpty(std.ov* s)

@@ -28,13 +28,13 @@ internal unsafe partial class Module1
     internal static std.eq* fob(std.er* s, std.eq* result, bool leftish, int* value, std._Nil nil) => result;
     internal static std.eq* hgm(std.er* s, std.eq* result, bool leftish, int* value, std._Nil nil) => result;
 
-    internal static std.ft* frs(std.gs* s, long a, long b) => (std.ft*)@new(16);
-    internal static std.fw* gka(std.ln* s, long a, long b) => (std.fw*)@new(16);
-    internal static std.os* gwl(std.ot* s, long a, long b) => (std.os*)@new(16);
-    internal static std.pt* gyv(std.pr* s, long a, long b) => (std.pt*)@new(16);
-    internal static std.rl* hfm(std.rm* s, long a, long b) => (std.rl*)@new(16);
-    internal static std.rr* hfo(std.rs* s, long a, long b) => (std.rr*)@new(16);
-    internal static std.fk* hjg(std.ia* s, int* value) => (std.fk*)@new(32);
+    internal static std.ft* BuyNode(std.gs* s, long a, long b) => (std.ft*)@new(16);
+    internal static std.fw* BuyNode(std.ln* s, long a, long b) => (std.fw*)@new(16);
+    internal static std.os* BuyNode(std.ot* s, long a, long b) => (std.os*)@new(16);
+    internal static std.pt* BuyNode(std.pr* s, long a, long b) => (std.pt*)@new(16);
+    internal static std.rl* BuyNode(std.rm* s, long a, long b) => (std.rl*)@new(16);
+    internal static std.rr* BuyNode(std.rs* s, long a, long b) => (std.rr*)@new(16);
+    internal static std.fk* BuyNode(std.ia* s, int* value) => (std.fk*)@new(32);
 
     internal static LayerTransformGroup* gre(LayerTransformGroup* first, LayerTransformGroup* last, LayerTransformGroup* dest, std.mm* al, long a, std._Nonscalar_ptr_iterator_tag tag)
     {
