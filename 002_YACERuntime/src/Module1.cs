@@ -862,7 +862,7 @@ internal partial class Module1
 
     internal static unsafe void* DeleteScreenTextureBuffer(ScreenTextureBuffer* self, uint flags)
     {
-        hry(self);
+        DestroyScreenTextureBuffer(self);
         if ((flags & 1U) != 0U)
         {
             delete((void*)self);
@@ -872,7 +872,7 @@ internal partial class Module1
 
     internal static unsafe void* DeleteLayerTextureBuffer(LayerTextureBuffer* self, uint flags)
     {
-        hsa(self);
+        DestroyLayerTextureBuffer(self);
         if ((flags & 1U) != 0U)
         {
             delete((void*)self);
@@ -1145,7 +1145,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyRuntimeError(std.runtime_error* self)
     {
-        hse((std.exception*)self);
+        DestroyException((std.exception*)self);
     }
 
     internal static unsafe bool SameErrorCategory(std.error_category* self, std.error_category* _Right)
@@ -1165,16 +1165,16 @@ internal partial class Module1
 
     internal static unsafe void DestroySystemErrorBase(std._System_error* self)
     {
-        hse((std.exception*)self);
+        DestroyException((std.exception*)self);
     }
 
     internal static unsafe void DestroySystemError(std.system_error* self)
     {
-        hse((std.exception*)self);
+        DestroyException((std.exception*)self);
     }
 
     internal static unsafe void DestroyIosFailure(std.ios_base.failure* self)
     {
-        hse((std.exception*)self);
+        DestroyException((std.exception*)self);
     }
 }

@@ -275,7 +275,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyValue(std.cy* self, std.co* _Ptr)
     {
-        ewe(_Ptr, 0u);
+        DeletePair(_Ptr, 0u);
     }
 
     internal static unsafe std.co* ValueAddressOf(std.co* _Val)
@@ -349,7 +349,7 @@ internal partial class Module1
 
     internal static unsafe void TraitsDestroyValue(std.db* _Al, std.co* _Ptr)
     {
-        ewe(_Ptr, 0u);
+        DeletePair(_Ptr, 0u);
     }
 
     internal static unsafe void TraitsDestroyNodeRef(std.db* _Al, std.cu** _Ptr)
@@ -410,7 +410,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyValue(std.db* self, std.co* _Ptr)
     {
-        ewe(_Ptr, 0u);
+        DeletePair(_Ptr, 0u);
     }
 
     internal static unsafe void DestroyNodeRef(std.db* self, std.cu** _Ptr)

@@ -43,7 +43,7 @@ internal unsafe partial class Module1
         return (LayerTransformGroup*)((byte*)dest + n);
     }
 
-    internal static void ewe(std.co* p, uint flags) { }
+    internal static void DeletePair(std.co* p, uint flags) { }
     internal static void ggd(KeyboardManager.KeyMapItem* dest, KeyboardManager.KeyMapItem* src) { }
     internal static void gou(std.lf* dest, std.lc* src) { }
     internal static void fgv(std.gj* s, std.gj* right) { }
@@ -60,9 +60,9 @@ internal unsafe partial class Module1
     internal static void hby(std.re* s) { }
     internal static void hci(std.rf* s) { }
     internal static void hdq(std.mi* s) { }
-    internal static void hse(std.exception* s) { }
-    internal static void hry(ScreenTextureBuffer* s) { }
-    internal static void hsa(LayerTextureBuffer* s) { }
+    internal static void DestroyException(std.exception* s) { }
+    internal static void DestroyScreenTextureBuffer(ScreenTextureBuffer* s) { }
+    internal static void DestroyLayerTextureBuffer(LayerTextureBuffer* s) { }
 
     internal static void ezo(KeyboardManager* s) { }
     internal static void ezw(KeyboardManager* s, int cbmKey, bool pressed) { }
