@@ -351,7 +351,7 @@ internal partial class Module1
         Gdiplus.Bitmap* result;
         try
         {
-            result = bitmap != null ? hau(bitmap, stream, useEmbeddedColorManagement) : null;
+            result = bitmap != null ? ConstructBitmap(bitmap, stream, useEmbeddedColorManagement) : null;
             constructed = true;
         }
         finally
@@ -850,13 +850,13 @@ internal partial class Module1
 
     internal static unsafe std.en* AssignScreenPointer(std.en* self, std.en* _Right)
     {
-        fgv((std.gj*)self, (std.gj*)_Right);
+        AssignShared((std.gj*)self, (std.gj*)_Right);
         return self;
     }
 
     internal static unsafe std.em* AssignLayerPointer(std.em* self, std.em* _Right)
     {
-        fgy((std.gk*)self, (std.gk*)_Right);
+        AssignShared((std.gk*)self, (std.gk*)_Right);
         return self;
     }
 

@@ -651,7 +651,7 @@ internal unsafe partial class Module1
         {
             if (_Ptr != null)
             {
-                gou(_Ptr, t);
+                ConstructPair(_Ptr, t);
             }
             constructed = true;
         }
@@ -676,7 +676,7 @@ internal unsafe partial class Module1
         {
             if (_Ptr != null)
             {
-                ggd(_Ptr, t);
+                ConstructKeyMapItem(_Ptr, t);
             }
             constructed = true;
         }
@@ -789,7 +789,7 @@ internal unsafe partial class Module1
         {
             if (_Ptr != null)
             {
-                gou(_Ptr, s);
+                ConstructPair(_Ptr, s);
             }
             constructed = true;
         }
@@ -824,7 +824,7 @@ internal unsafe partial class Module1
         {
             if (_Ptr != null)
             {
-                ggd(_Ptr, s);
+                ConstructKeyMapItem(_Ptr, s);
             }
             constructed = true;
         }
@@ -844,7 +844,7 @@ internal unsafe partial class Module1
         {
             if (_Ptr != null)
             {
-                gou(_Ptr, t);
+                ConstructPair(_Ptr, t);
             }
             constructed = true;
         }
@@ -864,7 +864,7 @@ internal unsafe partial class Module1
         {
             if (_Ptr != null)
             {
-                ggd(_Ptr, t);
+                ConstructKeyMapItem(_Ptr, t);
             }
             constructed = true;
         }

@@ -44,10 +44,10 @@ internal unsafe partial class Module1
     }
 
     internal static void DeletePair(std.co* p, uint flags) { }
-    internal static void ggd(KeyboardManager.KeyMapItem* dest, KeyboardManager.KeyMapItem* src) { }
-    internal static void gou(std.lf* dest, std.lc* src) { }
-    internal static void fgv(std.gj* s, std.gj* right) { }
-    internal static void fgy(std.gk* s, std.gk* right) { }
+    internal static void ConstructKeyMapItem(KeyboardManager.KeyMapItem* dest, KeyboardManager.KeyMapItem* src) { }
+    internal static void ConstructPair(std.lf* dest, std.lc* src) { }
+    internal static void AssignShared(std.gj* s, std.gj* right) { }
+    internal static void AssignShared(std.gk* s, std.gk* right) { }
     internal static void IncrementIterator(std.cw* s) { }
     internal static void DecrementIterator(std.cw* s) { }
     internal static void IncrementIterator(std.fy* s) { }
@@ -68,7 +68,7 @@ internal unsafe partial class Module1
     internal static void ezw(KeyboardManager* s, int cbmKey, bool pressed) { }
     internal static void fbs(DirectXWindow* s) { }
     internal static long fcj(long window, HWND__* hWnd, uint msg, ulong wParam, long lParam) => DefWindowProcW(hWnd, msg, wParam, lParam);
-    internal static Gdiplus.Bitmap* hau(Gdiplus.Bitmap* s, IStream* stream, int useEmbeddedColorManagement) => s;
+    internal static Gdiplus.Bitmap* ConstructBitmap(Gdiplus.Bitmap* s, IStream* stream, int useEmbeddedColorManagement) => s;
     internal static bool hox(int index, int* width, int* height, int* refreshNumerator, int* refreshDenumerator, bool* stereo, bool* useable) => false;
     internal static int hoy(int width, int height, int fpsNumerator, int fpsDenumerator, bool stereo) => -1;
     internal static bool hoz() => false;
