@@ -789,7 +789,7 @@ internal partial class Module1
 
     internal static unsafe uint DirectXWindowThreadProc(void* pContext)
     {
-        fbs((DirectXWindow*)pContext);
+        RunWindowThread((DirectXWindow*)pContext);
         return 0u;
     }
 
@@ -799,7 +799,7 @@ internal partial class Module1
         long userData = GetWindowLongPtrW(hWnd, -21);
         if (userData != 0L)
         {
-            return fcj(userData, hWnd, msg, wParam, lParam);
+            return HandleWindowMessage(userData, hWnd, msg, wParam, lParam);
         }
         return DefWindowProcW(hWnd, msg, wParam, lParam);
     }

@@ -66,8 +66,8 @@ internal unsafe partial class Module1
 
     internal static void ezo(KeyboardManager* s) { }
     internal static void ezw(KeyboardManager* s, int cbmKey, bool pressed) { }
-    internal static void fbs(DirectXWindow* s) { }
-    internal static long fcj(long window, HWND__* hWnd, uint msg, ulong wParam, long lParam) => DefWindowProcW(hWnd, msg, wParam, lParam);
+    internal static void RunWindowThread(DirectXWindow* s) { }
+    internal static long HandleWindowMessage(long window, HWND__* hWnd, uint msg, ulong wParam, long lParam) => DefWindowProcW(hWnd, msg, wParam, lParam);
     internal static Gdiplus.Bitmap* ConstructBitmap(Gdiplus.Bitmap* s, IStream* stream, int useEmbeddedColorManagement) => s;
     internal static bool hox(int index, int* width, int* height, int* refreshNumerator, int* refreshDenumerator, bool* stereo, bool* useable) => false;
     internal static int hoy(int width, int height, int fpsNumerator, int fpsDenumerator, bool stereo) => -1;
