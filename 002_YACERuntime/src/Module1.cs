@@ -382,7 +382,7 @@ internal partial class Module1
         return result;
     }
 
-    internal static unsafe void DestroyKeyCodeMap(std.mi* self)
+    internal static unsafe void DestroyLayerTransformGroups(std.mi* self)
     {
         hdq(self);
     }
