@@ -40,10 +40,10 @@ internal unsafe partial class Module1
         delete(*(void**)s);
     }
 
-    internal static std.ll* HeadIterator(std.ex* s, std.ll* t)
+    internal static std.ll* HeadIterator(std.ex* s, std.ll* result)
     {
-        *(long*)t = *(long*)s;
-        return t;
+        *(long*)result = *(long*)s;
+        return result;
     }
 
     internal static void DestroyContainer(std.ex* s)
@@ -61,10 +61,10 @@ internal unsafe partial class Module1
         delete(*(void**)s);
     }
 
-    internal static std.le* MapFind(std.ld* s, std.le* t, std.eo* _Keyval)
+    internal static std.le* MapFind(std.ld* s, std.le* result, std.eo* _Keyval)
     {
-        *(void**)t = FindNode(s, _Keyval);
-        return t;
+        *(void**)result = FindNode(s, _Keyval);
+        return result;
     }
 
     internal static bool KeyLess(std.lo* s, std.eo* _Left, std.eo* _Right)
@@ -72,9 +72,9 @@ internal unsafe partial class Module1
         return StringLess(_Left, _Right);
     }
 
-    internal static std.lo* CopyEmpty(std.lh* s, std.lo* t)
+    internal static std.lo* CopyEmpty(std.lh* s, std.lo* result)
     {
-        return t;
+        return result;
     }
 
     internal static std.lp* InitEmpty(std.lp* s)
@@ -128,9 +128,9 @@ internal unsafe partial class Module1
         delete(_Pnode);
     }
 
-    internal static std.lv* CopyEmpty(std.ln* s, std.lv* t)
+    internal static std.lv* CopyEmpty(std.ln* s, std.lv* result)
     {
-        return t;
+        return result;
     }
 
     internal static void Deallocate(std.lv* s, std.fw* _Ptr, ulong _Count)
@@ -195,9 +195,9 @@ internal unsafe partial class Module1
         return (std.lq**)(*(byte**)s + 8);
     }
 
-    internal static std.lx* CopyEmpty(std.lr* s, std.lx* t)
+    internal static std.lx* CopyEmpty(std.lr* s, std.lx* result)
     {
-        return t;
+        return result;
     }
 
     internal static void Deallocate(std.lx* s, std.lq* _Ptr, ulong _Count)
@@ -244,20 +244,20 @@ internal unsafe partial class Module1
 
     internal static std.fw* AllocateNodes(std.lv* s, ulong _Count)
     {
-        void* t = null;
+        void* memory = null;
         if (_Count != 0UL)
         {
             if (_Count <= 230584300921369395UL)
             {
-                t = @new(_Count * 80UL);
+                memory = @new(_Count * 80UL);
             }
-            if (t == null)
+            if (memory == null)
             {
                 ThrowBadAlloc();
                 return null;
             }
         }
-        return (std.fw*)t;
+        return (std.fw*)memory;
     }
 
     internal static std.ly* InitEmpty(std.ly* s)
@@ -267,56 +267,56 @@ internal unsafe partial class Module1
 
     internal static std.fw* AllocateNodes(std.lw* s, ulong _Count)
     {
-        void* t = null;
+        void* memory = null;
         if (_Count != 0UL)
         {
             if (_Count <= 230584300921369395UL)
             {
-                t = @new(_Count * 80UL);
+                memory = @new(_Count * 80UL);
             }
-            if (t == null)
+            if (memory == null)
             {
                 ThrowBadAlloc();
                 return null;
             }
         }
-        return (std.fw*)t;
+        return (std.fw*)memory;
     }
 
     internal static std.lq* AllocateNodes(std.lx* s, ulong _Count)
     {
-        void* t = null;
+        void* memory = null;
         if (_Count != 0UL)
         {
             if (_Count <= 256204778801521550UL)
             {
-                t = @new(_Count * 72UL);
+                memory = @new(_Count * 72UL);
             }
-            if (t == null)
+            if (memory == null)
             {
                 ThrowBadAlloc();
                 return null;
             }
         }
-        return (std.lq*)t;
+        return (std.lq*)memory;
     }
 
     internal static std.lq* AllocateNodes(std.ly* s, ulong _Count)
     {
-        void* t = null;
+        void* memory = null;
         if (_Count != 0UL)
         {
             if (_Count <= 256204778801521550UL)
             {
-                t = @new(_Count * 72UL);
+                memory = @new(_Count * 72UL);
             }
-            if (t == null)
+            if (memory == null)
             {
                 ThrowBadAlloc();
                 return null;
             }
         }
-        return (std.lq*)t;
+        return (std.lq*)memory;
     }
 
     internal static KeyboardManager.KeyMapItem* gli(KeyboardManager.KeyMapItem* _Arg)
@@ -386,14 +386,14 @@ internal unsafe partial class Module1
         TidyString((std.eo*)_Ptr, true, 0UL);
     }
 
-    internal static void ConstructNodeRef(std.lv* s, std.fw** _Ptr, std.fw** t)
+    internal static void ConstructNodeRef(std.lv* s, std.fw** _Ptr, std.fw** source)
     {
         bool constructed = false;
         try
         {
             if (_Ptr != null)
             {
-                *_Ptr = *t;
+                *_Ptr = *source;
             }
             constructed = true;
         }
@@ -406,14 +406,14 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void ConstructNodeRef(std.lx* s, std.lq** _Ptr, std.lq** t)
+    internal static void ConstructNodeRef(std.lx* s, std.lq** _Ptr, std.lq** source)
     {
         bool constructed = false;
         try
         {
             if (_Ptr != null)
             {
-                *_Ptr = *t;
+                *_Ptr = *source;
             }
             constructed = true;
         }
@@ -428,38 +428,38 @@ internal unsafe partial class Module1
 
     internal static std.fw* AllocateNodes(ulong _Count, std.fw* __unnamed001)
     {
-        void* t = null;
+        void* memory = null;
         if (_Count != 0UL)
         {
             if (_Count <= 230584300921369395UL)
             {
-                t = @new(_Count * 80UL);
+                memory = @new(_Count * 80UL);
             }
-            if (t == null)
+            if (memory == null)
             {
                 ThrowBadAlloc();
                 return null;
             }
         }
-        return (std.fw*)t;
+        return (std.fw*)memory;
     }
 
     internal static std.lq* AllocateNodes(ulong _Count, std.lq* __unnamed001)
     {
-        void* t = null;
+        void* memory = null;
         if (_Count != 0UL)
         {
             if (_Count <= 256204778801521550UL)
             {
-                t = @new(_Count * 72UL);
+                memory = @new(_Count * 72UL);
             }
-            if (t == null)
+            if (memory == null)
             {
                 ThrowBadAlloc();
                 return null;
             }
         }
-        return (std.lq*)t;
+        return (std.lq*)memory;
     }
 
     internal static std.fw* GetPointer(std.hd* s)
@@ -582,14 +582,14 @@ internal unsafe partial class Module1
         return _Arg;
     }
 
-    internal static void TraitsConstructNodeRef(std.lw* _Al, std.fw** _Ptr, std.fw** t)
+    internal static void TraitsConstructNodeRef(std.lw* _Al, std.fw** _Ptr, std.fw** source)
     {
         bool constructed = false;
         try
         {
             if (_Ptr != null)
             {
-                *_Ptr = *t;
+                *_Ptr = *source;
             }
             constructed = true;
         }
@@ -607,14 +607,14 @@ internal unsafe partial class Module1
         return _Arg;
     }
 
-    internal static void TraitsConstructNodeRef(std.ly* _Al, std.lq** _Ptr, std.lq** t)
+    internal static void TraitsConstructNodeRef(std.ly* _Al, std.lq** _Ptr, std.lq** source)
     {
         bool constructed = false;
         try
         {
             if (_Ptr != null)
             {
-                *_Ptr = *t;
+                *_Ptr = *source;
             }
             constructed = true;
         }
@@ -644,14 +644,14 @@ internal unsafe partial class Module1
         return s;
     }
 
-    internal static void ConstructValue(std.lx* s, std.lf* _Ptr, std.lc* t)
+    internal static void ConstructValue(std.lx* s, std.lf* _Ptr, std.lc* source)
     {
         bool constructed = false;
         try
         {
             if (_Ptr != null)
             {
-                ConstructPair(_Ptr, t);
+                ConstructPair(_Ptr, source);
             }
             constructed = true;
         }
@@ -669,14 +669,14 @@ internal unsafe partial class Module1
         return _Arg;
     }
 
-    internal static void ConstructValue(std.lv* s, KeyboardManager.KeyMapItem* _Ptr, KeyboardManager.KeyMapItem* t)
+    internal static void ConstructValue(std.lv* s, KeyboardManager.KeyMapItem* _Ptr, KeyboardManager.KeyMapItem* source)
     {
         bool constructed = false;
         try
         {
             if (_Ptr != null)
             {
-                ConstructKeyMapItem(_Ptr, t);
+                ConstructKeyMapItem(_Ptr, source);
             }
             constructed = true;
         }
@@ -707,14 +707,14 @@ internal unsafe partial class Module1
         TidyString((std.eo*)_Ptr, true, 0UL);
     }
 
-    internal static void ConstructNodeRef(std.lw* s, std.fw** _Ptr, std.fw** t)
+    internal static void ConstructNodeRef(std.lw* s, std.fw** _Ptr, std.fw** source)
     {
         bool constructed = false;
         try
         {
             if (_Ptr != null)
             {
-                *_Ptr = *t;
+                *_Ptr = *source;
             }
             constructed = true;
         }
@@ -727,14 +727,14 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void ConstructNodeRef(std.ly* s, std.lq** _Ptr, std.lq** t)
+    internal static void ConstructNodeRef(std.ly* s, std.lq** _Ptr, std.lq** source)
     {
         bool constructed = false;
         try
         {
             if (_Ptr != null)
             {
-                *_Ptr = *t;
+                *_Ptr = *source;
             }
             constructed = true;
         }
@@ -782,14 +782,14 @@ internal unsafe partial class Module1
         return 256204778801521550UL;
     }
 
-    internal static void TraitsConstructValue(std.ly* _Al, std.lf* _Ptr, std.lc* s)
+    internal static void TraitsConstructValue(std.ly* _Al, std.lf* _Ptr, std.lc* source)
     {
         bool constructed = false;
         try
         {
             if (_Ptr != null)
             {
-                ConstructPair(_Ptr, s);
+                ConstructPair(_Ptr, source);
             }
             constructed = true;
         }
@@ -817,14 +817,14 @@ internal unsafe partial class Module1
         return _Arg;
     }
 
-    internal static void TraitsConstructValue(std.lw* _Al, KeyboardManager.KeyMapItem* _Ptr, KeyboardManager.KeyMapItem* s)
+    internal static void TraitsConstructValue(std.lw* _Al, KeyboardManager.KeyMapItem* _Ptr, KeyboardManager.KeyMapItem* source)
     {
         bool constructed = false;
         try
         {
             if (_Ptr != null)
             {
-                ConstructKeyMapItem(_Ptr, s);
+                ConstructKeyMapItem(_Ptr, source);
             }
             constructed = true;
         }
@@ -837,14 +837,14 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void ConstructValue(std.ly* s, std.lf* _Ptr, std.lc* t)
+    internal static void ConstructValue(std.ly* s, std.lf* _Ptr, std.lc* source)
     {
         bool constructed = false;
         try
         {
             if (_Ptr != null)
             {
-                ConstructPair(_Ptr, t);
+                ConstructPair(_Ptr, source);
             }
             constructed = true;
         }
@@ -857,14 +857,14 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void ConstructValue(std.lw* s, KeyboardManager.KeyMapItem* _Ptr, KeyboardManager.KeyMapItem* t)
+    internal static void ConstructValue(std.lw* s, KeyboardManager.KeyMapItem* _Ptr, KeyboardManager.KeyMapItem* source)
     {
         bool constructed = false;
         try
         {
             if (_Ptr != null)
             {
-                ConstructKeyMapItem(_Ptr, t);
+                ConstructKeyMapItem(_Ptr, source);
             }
             constructed = true;
         }
@@ -900,10 +900,10 @@ internal unsafe partial class Module1
         s_vicPixelSize23 = (float)(((double)s_vicPixelSize * 2.0) / 3.0);
     }
 
-    internal static std.mj* VectorBegin(std.mi* s, std.mj* t)
+    internal static std.mj* VectorBegin(std.mi* s, std.mj* result)
     {
-        *(long*)t = *(long*)s;
-        return t;
+        *(long*)result = *(long*)s;
+        return result;
     }
 
     internal static LayerTransformGroup* VectorAt(std.mi* s, ulong _Pos)
@@ -924,9 +924,9 @@ internal unsafe partial class Module1
         return s;
     }
 
-    internal static std.mm* CopyEmpty(std.ml* s, std.mm* t)
+    internal static std.mm* CopyEmpty(std.ml* s, std.mm* result)
     {
-        return t;
+        return result;
     }
 
     internal static std.mj* IteratorInit(std.mj* s, LayerTransformGroup* _Parg, std._Container_base0* _Pvector)
@@ -975,20 +975,20 @@ internal unsafe partial class Module1
 
     internal static LayerTransformGroup* Allocate(std.mm* s, ulong _Count)
     {
-        void* t = null;
+        void* memory = null;
         if (_Count != 0UL)
         {
             if (_Count <= 200508087757712517UL)
             {
-                t = @new(_Count * 92UL);
+                memory = @new(_Count * 92UL);
             }
-            if (t == null)
+            if (memory == null)
             {
                 ThrowBadAlloc();
                 return null;
             }
         }
-        return (LayerTransformGroup*)t;
+        return (LayerTransformGroup*)memory;
     }
 
     internal static ulong MaxSize(std.mm* s)
@@ -998,20 +998,20 @@ internal unsafe partial class Module1
 
     internal static LayerTransformGroup* Allocate(std.mk* s, ulong _Count)
     {
-        void* t = null;
+        void* memory = null;
         if (_Count != 0UL)
         {
             if (_Count <= 200508087757712517UL)
             {
-                t = @new(_Count * 92UL);
+                memory = @new(_Count * 92UL);
             }
-            if (t == null)
+            if (memory == null)
             {
                 ThrowBadAlloc();
                 return null;
             }
         }
-        return (LayerTransformGroup*)t;
+        return (LayerTransformGroup*)memory;
     }
 
     internal static ulong TraitsMaxSize(std.mk* _Al)
@@ -1035,20 +1035,20 @@ internal unsafe partial class Module1
 
     internal static LayerTransformGroup* Allocate(ulong _Count, LayerTransformGroup* __unnamed001)
     {
-        void* t = null;
+        void* memory = null;
         if (_Count != 0UL)
         {
             if (_Count <= 200508087757712517UL)
             {
-                t = @new(_Count * 92UL);
+                memory = @new(_Count * 92UL);
             }
-            if (t == null)
+            if (memory == null)
             {
                 ThrowBadAlloc();
                 return null;
             }
         }
-        return (LayerTransformGroup*)t;
+        return (LayerTransformGroup*)memory;
     }
 
     internal static LayerTransformGroup* gqp(LayerTransformGroup* _Arg)
@@ -1073,8 +1073,8 @@ internal unsafe partial class Module1
 
     internal static LayerTransformGroup* gqu(LayerTransformGroup* _First, LayerTransformGroup* _Last, LayerTransformGroup* _Dest, std.mm* _Al)
     {
-        std._Nonscalar_ptr_iterator_tag t = default(std._Nonscalar_ptr_iterator_tag);
-        return gre(_First, _Last, _Dest, _Al, 0L, t);
+        std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
+        return gre(_First, _Last, _Dest, _Al, 0L, tag);
     }
 
     internal static LayerTransformGroup* gqx(LayerTransformGroup* _Arg)
@@ -1093,8 +1093,8 @@ internal unsafe partial class Module1
 
     internal static LayerTransformGroup* gra(LayerTransformGroup* _First, LayerTransformGroup* _Last, LayerTransformGroup* _Dest, std.mm* _Al)
     {
-        std._Nonscalar_ptr_iterator_tag t = default(std._Nonscalar_ptr_iterator_tag);
-        return gre(_First, _Last, _Dest, _Al, 0L, t);
+        std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
+        return gre(_First, _Last, _Dest, _Al, 0L, tag);
     }
 
     internal static LayerTransformGroup** StorePointer(LayerTransformGroup** _Dest, LayerTransformGroup* _Src)
@@ -1138,10 +1138,10 @@ internal unsafe partial class Module1
         return (ulong)unHigh << 32 | unLow;
     }
 
-    internal static std.oe* ListEnd(std.od* s, std.oe* t)
+    internal static std.oe* ListEnd(std.od* s, std.oe* result)
     {
-        *(long*)t = *(long*)s;
-        return t;
+        *(long*)result = *(long*)s;
+        return result;
     }
 
     internal static VideoEncoderBuffer** IteratorDereference(std.oe* s)
@@ -1159,10 +1159,10 @@ internal unsafe partial class Module1
         delete(*(void**)s);
     }
 
-    internal static std.op* ListEnd(std.od* s, std.op* t)
+    internal static std.op* ListEnd(std.od* s, std.op* result)
     {
-        *(long*)t = *(long*)s;
-        return t;
+        *(long*)result = *(long*)s;
+        return result;
     }
 
     internal static void DestroyContainer(std.od* s)
@@ -1211,9 +1211,9 @@ internal unsafe partial class Module1
         delete(_Pnode);
     }
 
-    internal static std.ov* CopyEmpty(std.ot* s, std.ov* t)
+    internal static std.ov* CopyEmpty(std.ot* s, std.ov* result)
     {
-        return t;
+        return result;
     }
 
     internal static void Deallocate(std.ov* s, std.os* _Ptr, ulong _Count)
@@ -1266,38 +1266,38 @@ internal unsafe partial class Module1
 
     internal static std.os* AllocateNodes(std.ov* s, ulong _Count)
     {
-        void* t = null;
+        void* memory = null;
         if (_Count != 0UL)
         {
             if (_Count <= 768614336404564650UL)
             {
-                t = @new(_Count * 24UL);
+                memory = @new(_Count * 24UL);
             }
-            if (t == null)
+            if (memory == null)
             {
                 ThrowBadAlloc();
                 return null;
             }
         }
-        return (std.os*)t;
+        return (std.os*)memory;
     }
 
     internal static std.os* AllocateNodes(std.ow* s, ulong _Count)
     {
-        void* t = null;
+        void* memory = null;
         if (_Count != 0UL)
         {
             if (_Count <= 768614336404564650UL)
             {
-                t = @new(_Count * 24UL);
+                memory = @new(_Count * 24UL);
             }
-            if (t == null)
+            if (memory == null)
             {
                 ThrowBadAlloc();
                 return null;
             }
         }
-        return (std.os*)t;
+        return (std.os*)memory;
     }
 
     internal static VideoEncoderBuffer** gwq(VideoEncoderBuffer** _Val)
@@ -1323,14 +1323,14 @@ internal unsafe partial class Module1
     {
     }
 
-    internal static void ConstructNodeRef(std.ov* s, std.os** _Ptr, std.os** t)
+    internal static void ConstructNodeRef(std.ov* s, std.os** _Ptr, std.os** source)
     {
         bool constructed = false;
         try
         {
             if (_Ptr != null)
             {
-                *_Ptr = *t;
+                *_Ptr = *source;
             }
             constructed = true;
         }
@@ -1345,20 +1345,20 @@ internal unsafe partial class Module1
 
     internal static std.os* AllocateNodes(ulong _Count, std.os* __unnamed001)
     {
-        void* t = null;
+        void* memory = null;
         if (_Count != 0UL)
         {
             if (_Count <= 768614336404564650UL)
             {
-                t = @new(_Count * 24UL);
+                memory = @new(_Count * 24UL);
             }
-            if (t == null)
+            if (memory == null)
             {
                 ThrowBadAlloc();
                 return null;
             }
         }
-        return (std.os*)t;
+        return (std.os*)memory;
     }
 
     internal static ulong MaxSize(std.od* s)
