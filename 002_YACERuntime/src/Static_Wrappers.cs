@@ -180,7 +180,7 @@ internal unsafe partial class Module1
         return s;
     }
 
-    internal static void Deallocate(std.lw* s, std.fw* _Ptr, ulong __unnamed001)
+    internal static void Deallocate(std.lw* s, std.fw* _Ptr, ulong count)
     {
         delete(_Ptr);
     }
@@ -231,7 +231,7 @@ internal unsafe partial class Module1
         return s;
     }
 
-    internal static void Deallocate(std.ly* s, std.lq* _Ptr, ulong __unnamed001)
+    internal static void Deallocate(std.ly* s, std.lq* _Ptr, ulong count)
     {
         delete(_Ptr);
     }
@@ -324,7 +324,7 @@ internal unsafe partial class Module1
         return _Arg;
     }
 
-    internal static std.ke* InitEmpty(std.ke* s, std.kt* A_0)
+    internal static std.ke* InitEmpty(std.ke* s, std.kt* other)
     {
         return s;
     }
@@ -426,7 +426,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static std.fw* AllocateNodes(ulong _Count, std.fw* __unnamed001)
+    internal static std.fw* AllocateNodes(ulong _Count, std.fw* hint)
     {
         void* memory = null;
         if (_Count != 0UL)
@@ -444,7 +444,7 @@ internal unsafe partial class Module1
         return (std.fw*)memory;
     }
 
-    internal static std.lq* AllocateNodes(ulong _Count, std.lq* __unnamed001)
+    internal static std.lq* AllocateNodes(ulong _Count, std.lq* hint)
     {
         void* memory = null;
         if (_Count != 0UL)
@@ -747,10 +747,10 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void* DeletePair(std.lf* s, uint A_0)
+    internal static void* DeletePair(std.lf* s, uint flags)
     {
         TidyString((std.eo*)s, true, 0UL);
-        if ((A_0 & 1U) != 0U)
+        if ((flags & 1U) != 0U)
         {
             delete(s);
         }
@@ -802,7 +802,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static std.lq* ReturnNode(std.ld* s, std.lq* _Node, std.lf* __unnamed001)
+    internal static std.lq* ReturnNode(std.ld* s, std.lq* _Node, std.lf* value)
     {
         return _Node;
     }
@@ -968,7 +968,7 @@ internal unsafe partial class Module1
         return s;
     }
 
-    internal static void Deallocate(std.mk* s, LayerTransformGroup* _Ptr, ulong __unnamed001)
+    internal static void Deallocate(std.mk* s, LayerTransformGroup* _Ptr, ulong count)
     {
         delete(_Ptr);
     }
@@ -1033,7 +1033,7 @@ internal unsafe partial class Module1
     {
     }
 
-    internal static LayerTransformGroup* Allocate(ulong _Count, LayerTransformGroup* __unnamed001)
+    internal static LayerTransformGroup* Allocate(ulong _Count, LayerTransformGroup* hint)
     {
         void* memory = null;
         if (_Count != 0UL)
@@ -1067,7 +1067,7 @@ internal unsafe partial class Module1
         return ar_ret;
     }
 
-    internal static void DestroyRange(LayerTransformGroup* _First, LayerTransformGroup* _Last, std.mm* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
+    internal static void DestroyRange(LayerTransformGroup* _First, LayerTransformGroup* _Last, std.mm* _Al, std._Nonscalar_ptr_iterator_tag tag)
     {
     }
 
@@ -1243,7 +1243,7 @@ internal unsafe partial class Module1
         return s;
     }
 
-    internal static void Deallocate(std.ow* s, std.os* _Ptr, ulong __unnamed001)
+    internal static void Deallocate(std.ow* s, std.os* _Ptr, ulong count)
     {
         delete(_Ptr);
     }
@@ -1343,7 +1343,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static std.os* AllocateNodes(ulong _Count, std.os* __unnamed001)
+    internal static std.os* AllocateNodes(ulong _Count, std.os* hint)
     {
         void* memory = null;
         if (_Count != 0UL)
