@@ -61,7 +61,7 @@ internal partial class Module1
 
     internal static unsafe void TidyList(std.pm* self)
     {
-        gyg(self);
+        Tidy(self);
     }
 
     internal static unsafe std.pq* GetListStorage(std.pq* self)
@@ -384,7 +384,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyLayerTransformGroups(std.mi* self)
     {
-        hdq(self);
+        Tidy(self);
     }
 
     internal static unsafe void FreeMapHead(std.rg* self)
@@ -411,7 +411,7 @@ internal partial class Module1
 
     internal static unsafe void TidyScreenList(std.re* self)
     {
-        hby(self);
+        Tidy(self);
     }
 
     internal static unsafe std.rk* GetScreenListStorage(std.rk* self)
@@ -443,7 +443,7 @@ internal partial class Module1
 
     internal static unsafe void TidyLayerList(std.rf* self)
     {
-        hci(self);
+        Tidy(self);
     }
 
     internal static unsafe std.rq* GetLayerListStorage(std.rq* self)

@@ -27,7 +27,7 @@ internal unsafe partial class Module1
 
     internal static void DestroyContainer(std.eu* s)
     {
-        fdp(s);
+        Tidy(s);
     }
 
     internal static std.lk* InitEmpty(std.lk* s)
@@ -48,7 +48,7 @@ internal unsafe partial class Module1
 
     internal static void DestroyContainer(std.ex* s)
     {
-        ggx(s);
+        Tidy(s);
     }
 
     internal static std.lm* InitEmpty(std.lm* s)
@@ -1167,7 +1167,7 @@ internal unsafe partial class Module1
 
     internal static void DestroyContainer(std.od* s)
     {
-        gto(s);
+        Tidy(s);
     }
 
     internal static void FreeNode(std.oo* s, std.os* _Pnode)

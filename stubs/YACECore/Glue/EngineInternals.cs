@@ -53,13 +53,13 @@ internal unsafe partial class Module1
     internal static void IncrementIterator(std.fy* s) { }
     internal static void gks(std.lt* s) { }
     internal static void gnp(std.lt* s) { }
-    internal static void fdp(std.eu* s) { }
-    internal static void ggx(std.ex* s) { }
-    internal static void gto(std.od* s) { }
-    internal static void gyg(std.pm* s) { }
-    internal static void hby(std.re* s) { }
-    internal static void hci(std.rf* s) { }
-    internal static void hdq(std.mi* s) { }
+    internal static void Tidy(std.eu* s) { }
+    internal static void Tidy(std.ex* s) { }
+    internal static void Tidy(std.od* s) { }
+    internal static void Tidy(std.pm* s) { }
+    internal static void Tidy(std.re* s) { }
+    internal static void Tidy(std.rf* s) { }
+    internal static void Tidy(std.mi* s) { }
     internal static void DestroyException(std.exception* s) { }
     internal static void DestroyScreenTextureBuffer(ScreenTextureBuffer* s) { }
     internal static void DestroyLayerTextureBuffer(LayerTextureBuffer* s) { }
