@@ -1063,8 +1063,7 @@ internal unsafe partial class Module1
 
     internal static std._Nonscalar_ptr_iterator_tag gqt(LayerTransformGroup* A_0, LayerTransformGroup* A_1)
     {
-        std._Nonscalar_ptr_iterator_tag ar_ret = default(std._Nonscalar_ptr_iterator_tag);
-        return ar_ret;
+        return default(std._Nonscalar_ptr_iterator_tag);
     }
 
     internal static void DestroyRange(LayerTransformGroup* _First, LayerTransformGroup* _Last, std.mm* _Al, std._Nonscalar_ptr_iterator_tag tag)
