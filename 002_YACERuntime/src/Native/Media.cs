@@ -381,16 +381,16 @@ namespace YACERuntime
             CoreDrive drive = NativeMethods.drive(hSystem);
             if (drive.Disc == null)
             {
-                Module1.trace(drive, 3, enumTraceLevel.TraceWarning, "No disc to save");
+                Module1.trace(drive, drive.TraceModules.Length - 1, enumTraceLevel.TraceWarning, "No disc to save");
                 return 1;
             }
             try { File.WriteAllBytes(fileNameAndPath, writeG64(drive.Disc)); }
             catch (Exception e) when (mediaError(e))
             {
-                Module1.trace(drive, 3, enumTraceLevel.TraceWarning, "Saving the disc failed: " + e.Message);
+                Module1.trace(drive, drive.TraceModules.Length - 1, enumTraceLevel.TraceWarning, "Saving the disc failed: " + e.Message);
                 return 2;
             }
-            Module1.trace(drive, 3, enumTraceLevel.TraceInf, "Disc saved as " + fileNameAndPath);
+            Module1.trace(drive, drive.TraceModules.Length - 1, enumTraceLevel.TraceInf, "Disc saved as " + fileNameAndPath);
             return 0;
         }
     }
